@@ -74,9 +74,9 @@ public class CardPlayerRewardAnimation : MonoBehaviour {
 		this.cardName.text = string.Empty;
 		this.team.text = string.Empty;
 
-		// Player-targeted skills show their text in the card name slot; all other skills show it
+		// Self-targeted skills show their text in the card name slot; all other skills show it
 		// in the team slot.
-		if (this.rewardData.cd.skill != null && this.rewardData.cd.skill.target == CardSkillTarget.Player) {
+		if (this.rewardData.cd.skill != null && this.rewardData.cd.skill.target == TargetType.Self) {
 			this.cardName.text = this.rewardData.cd.skillDesc;
 			this.team.text = string.Empty;
 		} else {

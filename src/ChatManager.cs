@@ -1090,7 +1090,7 @@ public class ChatManager : MonoBehaviour
         {
             serv = FindObjectOfType<ClubServices>();
         }
-        serv.GetClanBoxInfoCB();
+        serv.GetClanBoxInfo();
     }
 
     public void OpenClubEventButton()

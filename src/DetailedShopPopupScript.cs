@@ -116,7 +116,7 @@ public class DetailedShopPopupScript : MonoBehaviour
         playerDescriptionShort.text = string.Empty;
         playerDescriptionLong.text = string.Empty;
 
-        if (cd.skill != null && cd.skill.target == SkillTarget.Self)
+        if (cd.skill != null && cd.skill.target == TargetType.Self)
         {
             playerDescriptionShort.text = cd.skillDesc;
             playerDescriptionLong.text = string.Empty;

@@ -975,7 +975,7 @@ public class GameManager : MonoBehaviour
     public void RemotelyPlayCard(CardData cd, int tablePosition)
     {
         remotePlayer.PlayCardRemotely(cd, tablePosition);
-        GameRecorder.SendTokenCardPlayedEv(cd, board.rivalCell);
+        GameRecorder.SendTokenCardPlayedEv(cd, board.rivalCell, null);
     }
 
     public void RemotelyPlayMagicCard(int cardID, int targetId)

@@ -103,9 +103,9 @@ public class LineupPlayerPopUp : MonoBehaviour {
         playerName.text = System.String.Empty;
         playerTeam.text = System.String.Empty;
 
-        // Both labels are cleared first. The skill text goes in the name label for BOTH_TEAM
+        // Both labels are cleared first. The skill text goes in the name label for Self
         // skills and in the team label otherwise.
-        if(cd.skill != null && cd.skill.target == SkillTarget.BOTH_TEAM) {
+        if(cd.skill != null && cd.skill.target == TargetType.Self) {
             playerName.text = cd.skillDesc;
             playerTeam.text = System.String.Empty;
         } else {

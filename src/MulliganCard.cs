@@ -46,7 +46,7 @@ public class MulliganCard : MonoBehaviour
 
         // Cards whose skill targets SELF show the skill text in nameText. All others show it in
         // team. The other field is always left empty.
-        if (cd.skill != null && cd.skill.target == Skill.SkillTarget.SELF)
+        if (cd.skill != null && cd.skill.target == TargetType.Self)
         {
             nameText.text = cd.skillDesc;
             team.text = string.Empty;

@@ -70,7 +70,7 @@ public class PopUpPlayerShop : MonoBehaviour
         playerTeam.text = string.Empty;
         // An own-card skill description goes in the playerName slot. Any other target, or no
         // skill, puts it in playerTeam.
-        if (cd.skill != null && cd.skill.target == Target.OWN_CARD)
+        if (cd.skill != null && cd.skill.target == TargetType.Own)
         {
             playerName.text = cd.skillDesc;
             playerTeam.text = string.Empty;

@@ -6,7 +6,6 @@ using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
 using SimpleJSON;
-using Tapjoy;
 
 public class ShopManager : MonoBehaviour
 {

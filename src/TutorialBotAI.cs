@@ -41,7 +41,7 @@ public class TutorialBotAI : BotAI {
 		while (cd != null) {
 			if (cd != null) {
 				if (cd.isPlayer) {
-					gm.RemotelyPlayCard (cd);
+					gm.RemotelyPlayCard (cd, 0);
 					RemoveCardFromHand (cd);
 				} else {
 					RateMagicCardPlay(cd, true);

@@ -1,0 +1,69 @@
+// The start: does Unity's part for the game's scripts. It starts the server stand-in (or uses --server),
+// sets the engine's settings, registers the scene builders and the overlay prefabs, loads the first scene
+// "Loading" and then runs the player's commands, one a line, from standard input or --script FILE.
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using GameServerStandIn;
+
+static class Host
+{
+    /// <summary>The server stand-in's base URL ("http://127.0.0.1:PORT/"); the Services fields point at it.</summary>
+    public static string ServerUrl;
+
+    const string Usage = "options: [--server URL] [--device ID] [--data DIR] [--script FILE] [--fb-id ID] [--fb-name NAME] [--fb-email EMAIL]";
+
+    static int Main(string[] args)
+    {
+        string device = "device1", data = null, script = null;
+        for (int i = 0; i < args.Length; i++)
+        {
+            string value = i + 1 < args.Length ? args[i + 1] : null;
+            switch (args[i])
+            {
+                case "--server": ServerUrl = value; break;
+                case "--device": device = value; break;
+                case "--data": data = value; break;
+                case "--script": script = value; break;
+                case "--fb-id": Environment.SetEnvironmentVariable("GAME_FB_ID", value); break;
+                case "--fb-name": Environment.SetEnvironmentVariable("GAME_FB_NAME", value); break;
+                case "--fb-email": Environment.SetEnvironmentVariable("GAME_FB_EMAIL", value); break;
+                default: Console.Error.WriteLine(Usage); return 2;
+            }
+            i++;
+        }
+
+        // The engine reads its settings from the environment.
+        Environment.SetEnvironmentVariable("GAME_DEVICE_ID", device);
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.GetFullPath(data ?? Path.Combine("data", device)));
+        Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", Path.Combine(AppContext.BaseDirectory, "Resources"));
+
+        GameServer server = null;
+        if (ServerUrl == null)
+        {
+            server = GameServer.Start(0);
+            ServerUrl = server.Url;
+        }
+        Console.WriteLine("Server: " + ServerUrl);
+
+        using (TextReader input = script != null ? new StreamReader(script) : Console.In)
+        {
+            Start();
+            new Commands().Run(input);
+        }
+        server?.Stop();
+        return 0;
+    }
+
+    /// <summary>Registers the scenes and the overlay prefabs, then loads "Loading" as Unity does at launch.</summary>
+    public static void Start()
+    {
+        StandInEngine.RegisterScene("Loading", LoadingScene.Build);
+        StandInEngine.RegisterScene("Register", RegisterScene.Build);
+        StandInEngine.RegisterScene("Home", HomeScene.Build);
+        StandInEngine.RegisterScene("Tutorial", TutorialScene.Build);
+        Overlays.Register();
+        SceneManager.LoadScene("Loading");
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The match score.
+/// </summary>
+public class ScoreManager : MonoBehaviour
+{
+}

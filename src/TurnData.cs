@@ -1,0 +1,10 @@
+/// <summary>
+/// Turn constants.
+/// </summary>
+public class TurnData
+{
+    public static class TurnOwner
+    {
+        public const int HOST = 0;
+    }
+}

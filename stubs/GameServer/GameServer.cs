@@ -1,0 +1,104 @@
+// Stands in for the game's server: the HTTP listener on 127.0.0.1 that answers the client's
+// Services.GetService calls (POST form-urlencoded to .../services/<service>/<op>) with JSON.
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+namespace GameServerStandIn
+{
+    public class GameServer
+    {
+        HttpListener listener;
+        Dispatcher dispatcher;
+
+        public int Port { get; private set; }
+
+        /// <summary>The base the client is pointed at; it appends "services/" itself.</summary>
+        public string Url { get { return "http://127.0.0.1:" + Port + "/"; } }
+
+        /// <summary>Starts listening on 127.0.0.1:port (0 = any free loopback port).</summary>
+        public static GameServer Start(int port)
+        {
+            GameServer server = new GameServer();
+            server.Port = port != 0 ? port : FreePort();
+            server.dispatcher = new Dispatcher(GameData.Load(), server.Url);
+            server.listener = new HttpListener();
+            server.listener.Prefixes.Add(server.Url);
+            server.listener.Start();
+            new Thread(server.Listen) { IsBackground = true, Name = "GameServer" }.Start();
+            return server;
+        }
+
+        public void Stop()
+        {
+            try { listener.Close(); } catch (Exception) { }
+        }
+
+        static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        void Listen()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = listener.GetContext(); }
+                catch (Exception) { return; }
+                ThreadPool.QueueUserWorkItem(_ => Answer(context));
+            }
+        }
+
+        /// <summary>Answers 200 with the op's JSON; the op is the last two path segments.</summary>
+        void Answer(HttpListenerContext context)
+        {
+            HttpListenerResponse response = context.Response;
+            try
+            {
+                string[] path = context.Request.Url.AbsolutePath.Trim('/').Split('/');
+                string key = path.Length >= 2 ? path[path.Length - 2] + "/" + path[path.Length - 1] : string.Empty;
+                Form form = new Form();
+                ReadFields(context.Request.Url.Query.TrimStart('?'), form);
+                using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+                {
+                    ReadFields(reader.ReadToEnd(), form);
+                }
+                byte[] body = Encoding.UTF8.GetBytes(dispatcher.Handle(key, form));
+                response.StatusCode = 200;
+                response.ContentType = "application/json; charset=utf-8";
+                response.ContentLength64 = body.Length;
+                response.OutputStream.Write(body, 0, body.Length);
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine("GameServer: " + e);
+                try { response.StatusCode = 500; } catch (Exception) { }
+            }
+            finally
+            {
+                try { response.Close(); } catch (Exception) { }
+            }
+        }
+
+        /// <summary>Reads a=1&amp;b=2 fields; a field sent twice keeps its first value.</summary>
+        static void ReadFields(string text, Form form)
+        {
+            foreach (string pair in text.Split('&'))
+            {
+                if (pair.Length == 0) continue;
+                int eq = pair.IndexOf('=');
+                string name = WebUtility.UrlDecode(eq < 0 ? pair : pair.Substring(0, eq));
+                string value = eq < 0 ? string.Empty : WebUtility.UrlDecode(pair.Substring(eq + 1));
+                if (!form.ContainsKey(name)) form[name] = value;
+            }
+        }
+    }
+}
