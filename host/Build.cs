@@ -1,6 +1,7 @@
 // Shared helpers of the scene builders: objects and children, components with their inspector fields,
 // UI pieces, blank art and prefabs.
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -41,8 +42,8 @@ static class B
     /// <summary>
     /// What the inspector would hold for every unset serialized field of the component: a child object named
     /// after the field for a GameObject or an engine component (Image, TextMeshProUGUI, Button, ...), a blank
-    /// placeholder for art, and the same for the empty slots of arrays that already have a size. Fields of
-    /// project types are left to the builder.
+    /// placeholder for art, and the same for the empty slots of arrays that already have a size; unset strings,
+    /// arrays and lists become empty ones. Fields of project types are left to the builder.
     /// </summary>
     public static void Fill(Component c, params string[] keepEmpty)
     {
@@ -51,9 +52,22 @@ static class B
         {
             foreach (FieldInfo f in t.GetFields(flags))
             {
-                if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || Array.IndexOf(keepEmpty, f.Name) >= 0) continue;
+                if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false) || Array.IndexOf(keepEmpty, f.Name) >= 0) continue;
                 if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
                 object value = f.GetValue(c);
+                // Unity never leaves a serialized string, array or list null: unset, it is empty.
+                if (value == null && f.FieldType == typeof(string))
+                {
+                    f.SetValue(c, "");
+                    continue;
+                }
+                Type element = f.FieldType.IsArray ? f.FieldType.GetElementType()
+                    : f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) ? f.FieldType.GetGenericArguments()[0] : null;
+                if (value == null && element != null && Serialized(element))
+                {
+                    value = f.FieldType.IsArray ? Array.CreateInstance(element, 0) : Activator.CreateInstance(f.FieldType);
+                    f.SetValue(c, value);
+                }
                 if (value is Array array)
                 {
                     for (int i = 0; i < array.Length; i++)
@@ -67,6 +81,11 @@ static class B
                 }
             }
         }
+    }
+
+    static bool Serialized(Type type)
+    {
+        return typeof(UnityEngine.Object).IsAssignableFrom(type) || type.IsValueType || type == typeof(string);
     }
 
     static bool IsUnset(object value) { return value == null || (value is UnityEngine.Object o && !o); }
@@ -168,10 +187,10 @@ static class B
     }
 
     /// <summary>A prefab carrying T on its root (filled; set wires the rest).</summary>
-    public static GameObject Prefab<T>(string name, Action<T> set = null, string path = null) where T : Component
+    public static GameObject Prefab<T>(string name, Action<T> set = null) where T : Component
     {
         GameObject go = Prefab(name);
         Add(go, set);
-        return Keep(go, path);
+        return Keep(go);
     }
 }

@@ -1,5 +1,5 @@
 // The start: does Unity's part for the game's scripts. It starts the server stand-in (or uses --server),
-// sets the engine's settings, registers the scene builders and the overlay prefabs, loads the first scene
+// sets the engine's settings, registers the scene builders and the Resources prefabs, loads the first scene
 // "Loading" and then runs the player's commands, one a line, from standard input or --script FILE.
 using System;
 using System.IO;
@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using GameServerStandIn;
 
-static class Host
+public static class Host
 {
     /// <summary>The server stand-in's base URL ("http://127.0.0.1:PORT/"); the Services fields point at it.</summary>
     public static string ServerUrl;
@@ -37,7 +37,10 @@ static class Host
         // The engine reads its settings from the environment.
         Environment.SetEnvironmentVariable("GAME_DEVICE_ID", device);
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.GetFullPath(data ?? Path.Combine("data", device)));
-        Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", Path.Combine(AppContext.BaseDirectory, "Resources"));
+        if (Environment.GetEnvironmentVariable("GAME_RESOURCES_DIR") == null)
+            Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", Path.Combine(AppContext.BaseDirectory, "Resources"));
+        // GAME_PHOTON_RELAY ("127.0.0.1:PORT"): GameServer.Start sets it for the server it starts; with --server
+        // it comes from the environment.
 
         GameServer server = null;
         if (ServerUrl == null)
@@ -56,14 +59,14 @@ static class Host
         return 0;
     }
 
-    /// <summary>Registers the scenes and the overlay prefabs, then loads "Loading" as Unity does at launch.</summary>
+    /// <summary>Registers the scenes and the Resources prefabs, then loads "Loading" as Unity does at launch.</summary>
     public static void Start()
     {
         StandInEngine.RegisterScene("Loading", LoadingScene.Build);
         StandInEngine.RegisterScene("Register", RegisterScene.Build);
         StandInEngine.RegisterScene("Home", HomeScene.Build);
         StandInEngine.RegisterScene("Tutorial", TutorialScene.Build);
-        Overlays.Register();
+        Prefabs.Register();
         SceneManager.LoadScene("Loading");
     }
 }

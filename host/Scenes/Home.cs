@@ -83,6 +83,7 @@ static class HomeScene
     static T Section<T>(GameObject holder, string name, System.Action<GameObject> content) where T : MenuSection
     {
         GameObject go = B.Obj(name, holder);
+        go.AddComponent<Animator>();   // MoveIn/MoveOut/MoveLeft/MoveRight triggers
         T section = go.AddComponent<T>();
         section.panel = B.Obj("Panel", go);
         content(section.panel);
@@ -108,17 +109,18 @@ static class HomeScene
         });
     }
 
+    /// <summary>The settings popup, hidden; its Start runs when HeaderMenu first shows it.</summary>
     static SettingsPopUpManager Settings(GameObject parent)
     {
-        GameObject go = B.Obj("SettingsPopUp", parent);
+        GameObject go = B.Obj("SettingsPopUp", parent, false);
         return B.Add<SettingsPopUpManager>(go, s =>
         {
-            s.popUpSettings = B.Obj("Panel", go, false);
+            s.popUpSettings = go;
             // One entry per language of GetLanguageIndex: en fr pt es it de ar hr.
             s.languages = new Image[8];
             for (int i = 0; i < s.languages.Length; i++)
             {
-                s.languages[i] = B.Obj("Language" + i, s.popUpSettings).AddComponent<Image>();
+                s.languages[i] = B.Obj("Language" + i, go).AddComponent<Image>();
                 B.Text(s.languages[i].gameObject, "Label");
             }
         });
@@ -258,6 +260,10 @@ static class HomeScene
             d.popUpPlayerInfo = cardInfo;
             d.mypanel = DivisionPanel(go, "Panel1");
             d.mypanel2 = DivisionPanel(go, "Panel2");
+            // openArrows shows child 0 (towards division 9) and child 1 (towards division 1).
+            d.arrowsParent = B.Obj("Arrows", go);
+            B.Button(d.arrowsParent, "LeftArrow", section.MoveLeft);
+            B.Button(d.arrowsParent, "RightArrow", section.MoveRight);
             d.popUpDivisionInfo = B.Obj("PopUpDivisionInfo", go, false);
             B.Add<PopupDivisionScript>(d.popUpDivisionInfo, p =>
             {

@@ -29,6 +29,7 @@ namespace GameServerStandIn
             server.listener.Prefixes.Add(server.Url);
             server.listener.Start();
             new Thread(server.Listen) { IsBackground = true, Name = "GameServer" }.Start();
+            Environment.SetEnvironmentVariable("GAME_PHOTON_RELAY", "127.0.0.1:" + PhotonRelay.Start(0));
             return server;
         }
 

@@ -45,7 +45,11 @@ namespace PhotonStandIn
 
         internal static bool IsConnected
         {
-            get { return state == State.Connected; }
+            get
+            {
+                EnsureDispatcher();
+                return state == State.Connected;
+            }
         }
 
         internal static PhotonPlayer[] OtherPlayers()
@@ -298,6 +302,7 @@ namespace PhotonStandIn
 
         private static bool Send(JsonObject message)
         {
+            EnsureDispatcher();
             string line = message.ToJsonString();
             lock (writeLock)
             {
@@ -387,9 +392,10 @@ namespace PhotonStandIn
 
         // ---- main thread: dispatch ---------------------------------------------------------
 
+        /// <summary>Makes the dispatcher at connect time, and again if it was destroyed while connected.</summary>
         private static void EnsureDispatcher()
         {
-            if (dispatcher == null)
+            if (dispatcher == null && (state != State.Disconnected || !inbox.IsEmpty || connectCalled))
             {
                 GameObject go = new GameObject("PhotonMono");
                 UnityEngine.Object.DontDestroyOnLoad(go);

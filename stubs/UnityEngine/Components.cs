@@ -148,7 +148,7 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        Material instanceMaterial;
+        [NonSerialized] Material instanceMaterial;
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
 

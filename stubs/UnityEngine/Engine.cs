@@ -169,14 +169,16 @@ namespace UnityEngine
             return list;
         }
 
+        /// <summary>The active live objects (and their components) of a type, in creation order. Callers must not change the world while enumerating.</summary>
         internal static IEnumerable<Object> FindLive(Type type)
         {
-            foreach (GameObject go in LiveObjects())
+            for (int i = 0; i < objects.Count; i++)
             {
+                GameObject go = objects[i];
                 if (go.destroyed || !go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) yield return go;
-                foreach (Component c in go.components.ToArray())
-                    if (!c.destroyed && type.IsInstanceOfType(c)) yield return c;
+                for (int j = 0; j < go.components.Count; j++)
+                    if (!go.components[j].destroyed && type.IsInstanceOfType(go.components[j])) yield return go.components[j];
             }
         }
 
@@ -549,7 +551,11 @@ namespace UnityEngine
             }
             loadedScenes.Add(scene);
             if (activeScene.name == null) activeScene = scene;
-            foreach (Scene old in unloaded) SceneManager.RaiseUnloaded(old);
+            foreach (Scene old in unloaded)
+            {
+                try { SceneManager.RaiseUnloaded(old); }
+                catch (Exception e) { LogException(e); }
+            }
             deferDepth++;
             try { sceneBuilders[name](); }
             catch (Exception e) { LogException(e); }
@@ -557,7 +563,8 @@ namespace UnityEngine
             if (deferDepth == 0)
                 foreach (Transform root in roots.ToArray())
                     if (root.go.selfActive) Activate(root.go);
-            SceneManager.RaiseLoaded(scene, mode);
+            try { SceneManager.RaiseLoaded(scene, mode); }
+            catch (Exception e) { LogException(e); }
         }
 
         // ---------------------------------------------------------------- instantiate

@@ -88,7 +88,9 @@ namespace UnityEngine
                 && (type.Namespace == null || !type.Namespace.StartsWith("System"));
             if (serializableClass && depth < 7)
             {
-                object copy = Activator.CreateInstance(type, true);
+                object copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(type, true)
+                    : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
                 CopyFields(value, copy, map, depth + 1);
                 return copy;
             }

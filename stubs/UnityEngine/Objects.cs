@@ -52,12 +52,13 @@ namespace UnityEngine
 
         public static void DestroyImmediate(Object obj) { StandInEngine.DestroyNow(obj); }
 
-        /// <summary>Marks the object's root GameObject to survive single scene loads.</summary>
+        /// <summary>Keeps a root GameObject (and its children) through single scene loads.</summary>
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.go;
             if (go == null) return;
-            go.tr.root.go.dontDestroyOnLoad = true;
+            if (go.tr.parentTransform != null) { Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects."); return; }
+            go.dontDestroyOnLoad = true;
         }
 
         public static Object FindObjectOfType(Type type)
@@ -294,8 +295,6 @@ namespace UnityEngine
         internal Vector3 localPos;
         internal Quaternion localRot = Quaternion.identity;
         internal Vector3 localScl = Vector3.one;
-
-        internal Transform root { get { Transform t = this; while (t.parentTransform != null) t = t.parentTransform; return t; } }
 
         public Transform parent { get { return parentTransform; } }
         public int childCount { get { return children.Count; } }

@@ -296,7 +296,7 @@ namespace UnityEngine
     public static class JsonUtility
     {
         /// <summary>The public (and [SerializeField]) fields as JSON, as Unity writes them.</summary>
-        public static string ToJson(object obj) { return obj == null ? "" : (ToNode(obj, 0) ?? new JsonObject()).ToJsonString(); }
+        public static string ToJson(object obj) { return obj == null ? "" : FieldsOf(obj, 0).ToJsonString(); }
 
         static JsonNode ToNode(object value, int depth)
         {
@@ -317,6 +317,11 @@ namespace UnityEngine
                 foreach (object item in list) array.Add(ToNode(item, depth + 1));
                 return array;
             }
+            return FieldsOf(value, depth);
+        }
+
+        static JsonObject FieldsOf(object value, int depth)
+        {
             var result = new JsonObject();
             if (depth > 10) return result;
             foreach (FieldInfo f in value.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))

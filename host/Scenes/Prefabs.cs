@@ -1,11 +1,17 @@
-// The overlay prefabs that UIOverlayManager loads from Resources "UI/Prefabs/Overlays/...": a panel with a
-// title, a message and an accept button wired to Close (and a cancel button where the overlay asks).
+// The prefabs that the scripts load with Resources.Load: the overlays of UIOverlayManager
+// ("UI/Prefabs/Overlays/...": a panel with a title, a message and an accept button wired to Close, and a
+// cancel button where the overlay asks) and the stadiums of each division (blank art).
 using UnityEngine;
 
-static class Overlays
+static class Prefabs
 {
     public static void Register()
     {
+        for (int division = 1; division <= 9; division++)
+        {
+            B.Keep(B.Prefab("Stadium_" + division), "StadiumPrefabs/Stadium_" + division);
+            B.Keep(B.Prefab("Stadium_" + division), "StadiumPrefabs/Game/Stadium_" + division);
+        }
         foreach (string name in new[] { "InfoPopUp", "GenericErrorParent", "DisconnectedParent", "KickedFromClubParent",
                                         "ClanJoinedAlert", "TutorialInfoPopUp", "LineupTutorialInfoPopUp" })
             Overlay<UIOverlayPRINOTRA>(name, false);
