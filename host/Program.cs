@@ -39,14 +39,21 @@ public static class Host
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.GetFullPath(data ?? Path.Combine("data", device)));
         if (Environment.GetEnvironmentVariable("GAME_RESOURCES_DIR") == null)
             Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", Path.Combine(AppContext.BaseDirectory, "Resources"));
-        // GAME_PHOTON_RELAY ("127.0.0.1:PORT"): GameServer.Start sets it for the server it starts; with --server
-        // it comes from the environment.
+        // GAME_PHOTON_RELAY ("127.0.0.1:PORT"): GameServer.Start sets it for the server it starts; a server
+        // given with --server tells it.
 
         GameServer server = null;
         if (ServerUrl == null)
         {
-            server = GameServer.Start(0);
+            // The server started here keeps its players in the data folder, so a second launch is a returning player.
+            Directory.CreateDirectory("data");
+            server = GameServer.Start(0, Path.GetFullPath(Path.Combine("data", "server-state.json")));
             ServerUrl = server.Url;
+        }
+        else if (Environment.GetEnvironmentVariable("GAME_PHOTON_RELAY") == null)
+        {
+            try { Environment.SetEnvironmentVariable("GAME_PHOTON_RELAY", new System.Net.Http.HttpClient().GetStringAsync(ServerUrl.TrimEnd('/') + "/relay").Result); }
+            catch (Exception) { Console.WriteLine("No Photon relay at " + ServerUrl); }
         }
         Console.WriteLine("Server: " + ServerUrl);
 

@@ -2,6 +2,7 @@
 // shared answer shapes (payload, userHeader, boxes, shop) and the PRINOTRAConfig, Users, Ranking
 // and Utils ops. The other ops are in Dispatcher.Game.cs and Dispatcher.Club.cs.
 using System;
+using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Encodings.Web;
@@ -52,15 +53,21 @@ namespace GameServerStandIn
 
         readonly GameData data;
         readonly ServerState state = new ServerState();
-        readonly string url;
+        readonly string url, stateFile;
         readonly object gate = new object();
         readonly Random random = new Random();
         static readonly JsonSerializerOptions JsonOut = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
-        public Dispatcher(GameData data, string url)
+        static readonly JsonSerializerOptions StateJson = new JsonSerializerOptions { IncludeFields = true };
+
+        /// <summary>stateFile, when given, keeps the state across runs: read here, written after every request.</summary>
+        public Dispatcher(GameData data, string url, string stateFile)
         {
             this.data = data;
             this.url = url;
+            this.stateFile = stateFile;
+            if (stateFile != null && File.Exists(stateFile))
+                state = JsonSerializer.Deserialize<ServerState>(File.ReadAllText(stateFile), StateJson);
         }
 
         /// <summary>Answers one request; key is "service/op" (the last two path segments).</summary>
@@ -68,7 +75,10 @@ namespace GameServerStandIn
         {
             lock (gate)
             {
-                return Dispatch(key, f).ToJsonString(JsonOut);
+                string answer = Dispatch(key, f).ToJsonString(JsonOut);
+                if (stateFile != null)
+                    File.WriteAllText(stateFile, JsonSerializer.Serialize(state, StateJson));
+                return answer;
             }
         }
 

@@ -13,23 +13,28 @@ namespace GameServerStandIn
     {
         HttpListener listener;
         Dispatcher dispatcher;
+        string relay;
 
         public int Port { get; private set; }
 
         /// <summary>The base the client is pointed at; it appends "services/" itself.</summary>
         public string Url { get { return "http://127.0.0.1:" + Port + "/"; } }
 
-        /// <summary>Starts listening on 127.0.0.1:port (0 = any free loopback port).</summary>
-        public static GameServer Start(int port)
+        /// <summary>
+        /// Starts listening on 127.0.0.1:port (0 = any free loopback port), with the Photon relay beside it.
+        /// stateFile, when given, keeps the players, clubs and replays across runs.
+        /// </summary>
+        public static GameServer Start(int port, string stateFile = null)
         {
             GameServer server = new GameServer();
             server.Port = port != 0 ? port : FreePort();
-            server.dispatcher = new Dispatcher(GameData.Load(), server.Url);
+            server.dispatcher = new Dispatcher(GameData.Load(), server.Url, stateFile);
             server.listener = new HttpListener();
             server.listener.Prefixes.Add(server.Url);
             server.listener.Start();
             new Thread(server.Listen) { IsBackground = true, Name = "GameServer" }.Start();
-            Environment.SetEnvironmentVariable("GAME_PHOTON_RELAY", "127.0.0.1:" + PhotonRelay.Start(0));
+            server.relay = "127.0.0.1:" + PhotonRelay.Start(0);
+            Environment.SetEnvironmentVariable("GAME_PHOTON_RELAY", server.relay);
             return server;
         }
 
@@ -65,14 +70,15 @@ namespace GameServerStandIn
             try
             {
                 string[] path = context.Request.Url.AbsolutePath.Trim('/').Split('/');
-                string key = path.Length >= 2 ? path[path.Length - 2] + "/" + path[path.Length - 1] : string.Empty;
+                string key = path.Length >= 2 ? path[path.Length - 2] + "/" + path[path.Length - 1] : path[0];
                 Form form = new Form();
                 ReadFields(context.Request.Url.Query.TrimStart('?'), form);
                 using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
                 {
                     ReadFields(reader.ReadToEnd(), form);
                 }
-                byte[] body = Encoding.UTF8.GetBytes(dispatcher.Handle(key, form));
+                // "relay" tells a host started with --server where the Photon relay listens.
+                byte[] body = Encoding.UTF8.GetBytes(key == "relay" ? relay : dispatcher.Handle(key, form));
                 response.StatusCode = 200;
                 response.ContentType = "application/json; charset=utf-8";
                 response.ContentLength64 = body.Length;

@@ -1,5 +1,6 @@
 // Stands in for the game's server: runs it on its own,
-// `dotnet run --project stubs/GameServer -- --port N` (0 or no --port = a free port).
+// `dotnet run --project stubs/GameServer -- --port N [--state FILE]` (0 or no --port = a free port;
+// --state keeps the players across runs).
 using System;
 using System.IO;
 using System.Threading;
@@ -11,11 +12,13 @@ namespace GameServerStandIn
         public static void Main(string[] args)
         {
             int port = 0;
+            string stateFile = null;
             for (int i = 0; i + 1 < args.Length; i++)
             {
                 if (args[i] == "--port") port = int.Parse(args[i + 1]);
+                if (args[i] == "--state") stateFile = args[i + 1];
             }
-            GameServer server = GameServer.Start(port);
+            GameServer server = GameServer.Start(port, stateFile);
             Console.WriteLine(server.Url);
             Console.Out.Flush();
             // Runs until killed, or until standard input is closed (not when it is /dev/null, as for
