@@ -29,8 +29,9 @@ public class Card : MonoBehaviour
     /// </summary>
     public GameObject popUpCardPrefab;
     /// <summary>
-    /// The big preview on screen, or null.
+    /// The big preview on screen, or null. Runtime state, so not serialized with the prefab.
     /// </summary>
+    [System.NonSerialized]
     public GameObject PopUpCard;
 
     public Player owner;

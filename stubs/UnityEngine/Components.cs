@@ -99,19 +99,54 @@ namespace UnityEngine
 
     public class Gradient { }
 
+    /// <summary>
+    /// Holds its parameters and plays nothing. The clips' animation events are the one part of a clip the
+    /// scripts depend on: the host declares them with AddEvent (as a clip would hold them), and they call the
+    /// named method on the object's behaviours that long after the state, trigger or parameter value is set.
+    /// </summary>
     public class Animator : Behaviour
     {
         [NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+
+        /// <summary>The animation events: "state", "trigger" or "parameter=value" → (seconds, method, argument).</summary>
+        List<AnimationEvent> events = new List<AnimationEvent>();
+
+        [Serializable]
+        class AnimationEvent
+        {
+            public string key, function;
+            public float time;
+            public object argument;
+        }
 
         /// <summary>The state last asked for by Play, or the last trigger set.</summary>
         internal string lastState;
 
         public bool isInitialized { get { return isActiveAndEnabled; } }
 
-        public void Play(string stateName) { lastState = stateName; }
-        public void SetBool(string name, bool value) { parameters[name] = value; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public void SetTrigger(string name) { parameters[name] = true; lastState = name; }
+        public void Play(string stateName) { lastState = stateName; Fire(stateName); }
+        public void SetBool(string name, bool value) { parameters[name] = value; Fire(name + "=" + value.ToString().ToLowerInvariant()); }
+        public void SetInteger(string name, int value) { parameters[name] = value; Fire(name + "=" + value); }
+        public void SetTrigger(string name) { parameters[name] = true; lastState = name; Fire(name); }
+
+        /// <summary>Host only (a clip's data): when key is played, after time seconds call function(argument).</summary>
+        public void AddEvent(string key, float time, string function, object argument = null)
+        {
+            events.Add(new AnimationEvent { key = key, time = time, function = function, argument = argument });
+        }
+
+        void Fire(string key)
+        {
+            foreach (AnimationEvent e in events)
+                if (e.key == key)
+                    StandInEngine.After(e.time, () =>
+                    {
+                        if (this == null || !isActiveAndEnabled) return;
+                        foreach (Component c in gameObject.components.ToArray())
+                            if (c is MonoBehaviour mb)
+                                StandInEngine.SendMessage(mb, e.function, e.argument);
+                    });
+        }
     }
 
     public class AudioSource : Behaviour

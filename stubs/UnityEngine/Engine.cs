@@ -60,6 +60,8 @@ namespace UnityEngine
                 }
                 foreach (Coroutine c in routines.ToArray())
                     if (!c.done && Ready(c)) Step(c);
+                foreach (KeyValuePair<float, Action> timer in timers.ToArray())
+                    if (Time.time >= timer.Key - 1e-4f) { timers.Remove(timer); timer.Value(); }
                 EndOfFrame();
             }
             finally { inFrame = false; }
@@ -104,6 +106,7 @@ namespace UnityEngine
             sceneBuilders.Clear();
             sceneOrder.Clear();
             routines.Clear();
+            timers.Clear();
             destroyQueue.Clear();
             ResetScenes();
             Resources.ClearCache();
@@ -247,6 +250,21 @@ namespace UnityEngine
                 foreach (MethodInfo mi in t.GetMethods(flags))
                     if (mi.Name == name && mi.GetParameters().Length == parameterCount) return mi;
             return null;
+        }
+
+        static readonly List<KeyValuePair<float, Action>> timers = new List<KeyValuePair<float, Action>>();
+
+        /// <summary>Runs action in the frame when that much game time has passed.</summary>
+        internal static void After(float seconds, Action action)
+        {
+            timers.Add(new KeyValuePair<float, Action>(Time.time + seconds, action));
+        }
+
+        /// <summary>Calls the behaviour's method of that name (with the argument, or none), if it has one.</summary>
+        internal static void SendMessage(MonoBehaviour mb, string name, object argument)
+        {
+            MethodInfo method = FindMethod(mb.GetType(), name, argument == null ? 0 : 1);
+            if (method != null) Call(mb, method, argument == null ? new object[0] : new[] { argument });
         }
 
         static void Call(MonoBehaviour mb, MethodInfo method, params object[] args)

@@ -207,6 +207,7 @@ namespace UnityEngine
             nextKeys.Clear();
             nextDown = nextUp = false;
             if (down) EventSystems.EventSystem.SelectUnderPointer(mousePosition);
+            if (up) EventSystems.EventSystem.ClickUnderPointer(mousePosition);
         }
 
         internal static void EndFrame()

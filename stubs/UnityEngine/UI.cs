@@ -104,14 +104,27 @@ namespace UnityEngine.EventSystems
         /// <summary>A press selects the interactable Selectable on or above the topmost UI object under it.</summary>
         internal static void SelectUnderPointer(Vector2 point)
         {
-            selected = null;
+            selected = SelectableUnder(point);
+        }
+
+        /// <summary>A release over the Button that the press selected clicks it.</summary>
+        internal static void ClickUnderPointer(Vector2 point)
+        {
+            GameObject released = SelectableUnder(point);
+            Button button = released != null && released == selected ? released.GetComponent<Button>() : null;
+            if (button != null) button.onClick.Invoke();
+        }
+
+        static GameObject SelectableUnder(Vector2 point)
+        {
             List<GameObject> hits = HitsUnder(point);
-            if (hits.Count == 0) return;
+            if (hits.Count == 0) return null;
             for (Transform t = hits[0].transform; t != null; t = t.parent)
             {
                 var s = t.gameObject.GetComponent<Selectable>();
-                if (s != null && s.isActiveAndEnabled && s.interactable) { selected = t.gameObject; return; }
+                if (s != null && s.isActiveAndEnabled && s.interactable) return t.gameObject;
             }
+            return null;
         }
     }
 }
