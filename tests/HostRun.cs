@@ -1,0 +1,69 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using GameServerStandIn;
+
+/// <summary>
+/// Runs the program as a player does: the host (dotnet host) as a child process with the player's commands,
+/// its own device id and data folder, against a server stand-in started here on a loopback port.
+/// </summary>
+public sealed class HostRun
+{
+    public readonly string Device, DataDir;
+    readonly string serverUrl;
+
+    public HostRun(GameServer server, string device = "device1") : this(server.Url, device) { }
+
+    public HostRun(string serverUrl, string device = "device1")
+    {
+        this.serverUrl = serverUrl;
+        Device = device;
+        DataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(DataDir);
+    }
+
+    /// <summary>A server with a fresh state.</summary>
+    public static GameServer NewServer() { return GameServer.Start(0); }
+
+    /// <summary>Starts the host with these commands (one a line) and leaves it running.</summary>
+    public Process Start(params string[] commands)
+    {
+        string script = Path.Combine(DataDir, "script-" + Guid.NewGuid().ToString("N") + ".txt");
+        File.WriteAllLines(script, commands);
+        ProcessStartInfo start = new ProcessStartInfo("dotnet")
+        {
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+            UseShellExecute = false,
+            WorkingDirectory = DataDir
+        };
+        foreach (string arg in new[] { typeof(Host).Assembly.Location, "--server", serverUrl, "--device", Device, "--data", DataDir, "--script", script })
+            start.ArgumentList.Add(arg);
+        return Process.Start(start);
+    }
+
+    /// <summary>Runs the host with these commands to its end and returns what it printed.</summary>
+    public string Run(params string[] commands)
+    {
+        return Output(Start(commands));
+    }
+
+    public static string Output(Process process)
+    {
+        System.Threading.Tasks.Task<string> errors = process.StandardError.ReadToEndAsync();
+        string output = process.StandardOutput.ReadToEnd();
+        process.WaitForExit();
+        return output + errors.Result;
+    }
+
+    /// <summary>Sets a PlayerPrefs int in this device's data folder, as an earlier session would have.</summary>
+    public void SetPref(string key, int value)
+    {
+        string file = Path.Combine(DataDir, "playerprefs-" + Device + ".json");
+        System.Text.Json.Nodes.JsonObject prefs = File.Exists(file)
+            ? (System.Text.Json.Nodes.JsonObject)System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(file))
+            : new System.Text.Json.Nodes.JsonObject();
+        prefs[key] = value;
+        File.WriteAllText(file, prefs.ToJsonString());
+    }
+}
