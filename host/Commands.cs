@@ -1,8 +1,10 @@
 // The player's commands, one a line ("#" starts a comment). Each command is echoed; after it the game runs
 // half a second of game time so that its callbacks land. The game otherwise advances only with "wait".
-//   wait S                       run S seconds of game time
-//   call Type.Method [args]      a public method of the active object of that type (or a static one)
+//   wait S                       run S seconds of game time (the server stand-in's clock moves on with it)
+//   call Type.Method [args]      a public method of the active object of that type (or a static one);
+//                                Type[i] is the i-th active one (rows of a list), here and in show
 //   type Type.field text         type text into that TMP_InputField / InputField of the active object
+//   type NAME text               type text into the TMP_InputField of the object of that name
 //   press NAME                   pointer down and up on the object of that name
 //   drag NAME NAME               pointer down on the first, moved over frames, released on the second
 //   show Type.member[.member]    print a value (static, or of the active object of that type)
@@ -51,7 +53,7 @@ public class Commands
     {
         switch (words[0])
         {
-            case "wait": StandInEngine.Run(Number(words[1])); break;
+            case "wait": Host.AdvanceServerClock(Number(words[1])); StandInEngine.Run(Number(words[1])); break;
             case "call": Call(words[1], words.Skip(2).ToArray()); break;
             case "type": Type(words[1], Rest(line, 2)); break;
             case "press": Press(words[1]); break;
@@ -76,14 +78,14 @@ public class Commands
         object[] values = new object[parameters.Length];
         for (int i = 0; i < parameters.Length; i++)
             values[i] = i < args.Length ? Convert(args[i], parameters[i].ParameterType) : parameters[i].DefaultValue;
-        object result = method.Invoke(method.IsStatic ? null : Active(type), values);
+        object result = method.Invoke(method.IsStatic ? null : Active(type, Index(target)), values);
         if (method.ReturnType != typeof(void)) Console.WriteLine(target + " returned " + Format(result));
     }
 
     /// <summary>Sets the text as the player types it, then fires the field's change and end-edit events.</summary>
     void Type(string target, string text)
     {
-        object field = Show(target);
+        object field = target.Contains('.') ? Show(target) : GameObject.Find(target)?.GetComponent<TMPro.TMP_InputField>();
         if (field == null) throw new ArgumentException(target + " is not set");
         System.Type t = field.GetType();
         t.GetProperty("text").SetValue(field, text);
@@ -107,7 +109,7 @@ public class Commands
             MemberInfo member = on.GetMember(parts[i], MemberTypes.Field | MemberTypes.Property, Members).FirstOrDefault();
             if (member == null) throw new ArgumentException(on.Name + " has no field or property " + parts[i]);
             bool isStatic = member is FieldInfo f ? f.IsStatic : ((PropertyInfo)member).GetGetMethod(true).IsStatic;
-            object owner = i == 1 && !isStatic ? Active(type) : value;
+            object owner = i == 1 && !isStatic ? Active(type, Index(parts[0])) : value;
             value = member is FieldInfo fi ? fi.GetValue(owner) : ((PropertyInfo)member).GetValue(owner);
         }
         return value;
@@ -171,6 +173,7 @@ public class Commands
 
     static System.Type GameType(string name)
     {
+        name = name.Split('[')[0];
         System.Type type = B.Game.GetTypes().FirstOrDefault(t => t.Name == name)
             ?? typeof(GameObject).Assembly.GetTypes().FirstOrDefault(t => t.Name == name && t.IsPublic);
         if (type == null) throw new ArgumentException("unknown type " + name);
@@ -185,9 +188,10 @@ public class Commands
         member = target.Substring(dot + 1);
     }
 
-    static Object Active(System.Type type)
+    /// <summary>The active object of that type; Type[i] names the i-th one (in creation order), e.g. a row of a list.</summary>
+    static Object Active(System.Type type, int index = 0)
     {
-        Object o = Object.FindObjectOfType(type);
+        Object o = Object.FindObjectsOfType<Object>().Where(type.IsInstanceOfType).ElementAtOrDefault(index);
         if (o == null) throw new ArgumentException("no active " + type.Name);
         return o;
     }
@@ -206,6 +210,13 @@ public class Commands
             return found ?? throw new ArgumentException("no active " + type.Name + " named " + arg);
         }
         return System.Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>The i of "Type[i]..." (0 without brackets).</summary>
+    static int Index(string target)
+    {
+        int open = target.IndexOf('[');
+        return open < 0 ? 0 : int.Parse(target.Substring(open + 1, target.IndexOf(']') - open - 1), CultureInfo.InvariantCulture);
     }
 
     static readonly MethodInfo getComponent = typeof(GameObject).GetMethod("GetComponent", System.Type.EmptyTypes);

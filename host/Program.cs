@@ -12,6 +12,25 @@ public static class Host
     /// <summary>The server stand-in's base URL ("http://127.0.0.1:PORT/"); the Services fields point at it.</summary>
     public static string ServerUrl;
 
+    /// <summary>The server stand-in started here (null with --server).</summary>
+    static GameServer server;
+
+    /// <summary>
+    /// The game's time runs simulated (a "wait 600" takes a moment): the server stand-in's clock is moved on
+    /// by the same game time, so box and free-box countdowns end on both sides together.
+    /// </summary>
+    public static void AdvanceServerClock(float seconds)
+    {
+        if (server != null) server.AdvanceClock(seconds);
+        else
+        {
+            try { http.GetStringAsync(ServerUrl.TrimEnd('/') + "/clock?advance=" + seconds.ToString(System.Globalization.CultureInfo.InvariantCulture)).Wait(); }
+            catch (Exception) { }
+        }
+    }
+
+    static readonly System.Net.Http.HttpClient http = new System.Net.Http.HttpClient();
+
     const string Usage = "options: [--server URL] [--device ID] [--data DIR] [--script FILE] [--fb-id ID] [--fb-name NAME] [--fb-email EMAIL]";
 
     static int Main(string[] args)
@@ -42,7 +61,6 @@ public static class Host
         // GAME_PHOTON_RELAY ("127.0.0.1:PORT"): GameServer.Start sets it for the server it starts; a server
         // given with --server tells it.
 
-        GameServer server = null;
         if (ServerUrl == null)
         {
             // The server started here keeps its players in the data folder, so a second launch is a returning player.
@@ -73,6 +91,9 @@ public static class Host
         StandInEngine.RegisterScene("Register", RegisterScene.Build);
         StandInEngine.RegisterScene("Home", HomeScene.Build);
         StandInEngine.RegisterScene("Tutorial", TutorialScene.Build);
+        StandInEngine.RegisterScene("LoadingScreen", LoadingScreenScene.Build);
+        StandInEngine.RegisterScene("Game", GameScene.Build);
+        StandInEngine.RegisterScene("ReplayPlayer", ReplayPlayerScene.Build);
         Prefabs.Register();
         SceneManager.LoadScene("Loading");
     }

@@ -59,9 +59,6 @@ public class EngineRulesTests
         Assert.True(Object.FindObjectOfType<RegisterManager>() == panel, "RegisterManager (DontDestroyOnLoad in Awake) was dropped");
         Assert.True(panel.okButton != null);
         Assert.True(background == null, "an object of the Register scene survived the load");
-
-        // Its OnDisable unsubscribes it from the static login events, which outlive StandInEngine.Reset.
-        Object.DestroyImmediate(panel.gameObject);
     }
 
     [Fact]

@@ -30,16 +30,44 @@ public sealed class HostRun
     {
         string script = Path.Combine(DataDir, "script-" + Guid.NewGuid().ToString("N") + ".txt");
         File.WriteAllLines(script, commands);
+        return Launch("--script", script);
+    }
+
+    /// <summary>Starts the host reading its commands from Send, so that two players act in turn while both run.</summary>
+    public Process Open() { return Launch(); }
+
+    Process Launch(params string[] more)
+    {
         ProcessStartInfo start = new ProcessStartInfo("dotnet")
         {
+            RedirectStandardInput = more.Length == 0,
             RedirectStandardOutput = true,
             RedirectStandardError = true,
             UseShellExecute = false,
             WorkingDirectory = DataDir
         };
-        foreach (string arg in new[] { typeof(Host).Assembly.Location, "--server", serverUrl, "--device", Device, "--data", DataDir, "--script", script })
+        foreach (string arg in new[] { typeof(Host).Assembly.Location, "--server", serverUrl, "--device", Device, "--data", DataDir })
             start.ArgumentList.Add(arg);
+        foreach (string arg in more) start.ArgumentList.Add(arg);
         return Process.Start(start);
+    }
+
+    /// <summary>Runs these commands on a host started with Open and returns what they printed.</summary>
+    public static string Send(Process host, params string[] commands)
+    {
+        foreach (string command in commands) host.StandardInput.WriteLine(command);
+        host.StandardInput.WriteLine("show Time.time");   // its answer closes the output of these commands
+        host.StandardInput.Flush();
+        var output = new System.Text.StringBuilder();
+        for (string line; (line = host.StandardOutput.ReadLine()) != null && !line.StartsWith("Time.time = ");) output.AppendLine(line);
+        return output.ToString();
+    }
+
+    /// <summary>Ends a host started with Open and returns the rest of what it printed.</summary>
+    public static string Quit(Process host)
+    {
+        host.StandardInput.Close();
+        return Output(host);
     }
 
     /// <summary>Runs the host with these commands to its end and returns what it printed.</summary>

@@ -7,9 +7,13 @@ static class TestWorld
 {
     public static void Fresh()
     {
+        // Destroying the last test's objects runs their OnDisable, which unsubscribes them from the
+        // game's static events (Reset alone drops them without it).
+        foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+            if (go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
+        StandInEngine.Reset();
         string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
         if (Directory.Exists(dir)) Directory.Delete(dir, true);
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
-        StandInEngine.Reset();
     }
 }

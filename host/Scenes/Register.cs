@@ -13,7 +13,8 @@ static class RegisterScene
 
     /// <summary>
     /// The register panel: login buttons (guest, Facebook), the guest name section and the Facebook recover
-    /// section, with the buttons wired as in the scene.
+    /// section, with the buttons wired as in the scene. The pieces of a section lie one under another, so a
+    /// press lands on the one it names.
     /// </summary>
     public static RegisterManager Panel(GameObject parent, bool active)
     {
@@ -21,15 +22,21 @@ static class RegisterScene
         return B.Add<RegisterManager>(go, r =>
         {
             r.loginButtonsParent = B.Obj("LoginButtons", go);
-            B.Button(r.loginButtonsParent, "GuestButton", r.GuestSection);
-            B.Button(r.loginButtonsParent, "FacebookButton", r.RegisterFB);
+            At(B.Button(r.loginButtonsParent, "GuestButton", r.GuestSection), 150);
+            At(B.Button(r.loginButtonsParent, "FacebookButton", r.RegisterFB), -150);
             r.guestParent = B.Obj("GuestSection", go, false);
-            r.inputUserName = B.Obj("InputUserName", r.guestParent).AddComponent<TMP_InputField>();
+            r.inputUserName = At(B.Obj("InputUserName", r.guestParent).AddComponent<TMP_InputField>(), 150);
             r.okButton = B.Button(r.guestParent, "OkButton", r.RegisterAsGuest);
-            B.Button(r.guestParent, "BackButton", r.Back);
+            At(B.Button(r.guestParent, "BackButton", r.Back), -150);
             r.recoverFacebookParent = B.Obj("RecoverFacebook", go, false);
             B.Button(r.recoverFacebookParent, "RecoverButton", r.RecoverFacebookAccount);
-            B.Button(r.recoverFacebookParent, "BackButton", r.Back);
+            At(B.Button(r.recoverFacebookParent, "BackButton", r.Back), -150);
         });
+    }
+
+    static T At<T>(T c, float y) where T : Component
+    {
+        c.transform.localPosition = new Vector3(0, y, 0);
+        return c;
     }
 }

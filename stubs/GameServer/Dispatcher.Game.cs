@@ -10,20 +10,27 @@ namespace GameServerStandIn
     {
         // ------------------------------------------------------------------ Shop
 
-        /// <summary>A new shop period: cards unlocked at the player's division, each with copies left to buy.</summary>
+        /// <summary>
+        /// A new shop period: player cards, then shop_skill_cards skill cards, those unlocked at the player's
+        /// division first, each with copies left to buy.
+        /// </summary>
         void NewShop(Player p, long period)
         {
             p.ShopPeriod = period;
             p.OfferBought = false;
             p.ShopCards.Clear();
-            IEnumerable<CardDef> unlocked = data.Cards.Values.Where(c => c.Unlock >= p.Division).OrderBy(c => random.Next());
-            IEnumerable<CardDef> others = data.Cards.Values.Where(c => c.Unlock < p.Division).OrderBy(c => random.Next());
-            foreach (CardDef c in unlocked.Concat(others).Take(data.Rule("shop_cards")))
+            int skills = data.Rule("shop_skill_cards");
+            foreach (bool magic in new[] { false, true })
             {
-                p.ShopCards.Add(new ShopCard
+                IEnumerable<CardDef> kind = data.Cards.Values.Where(c => c.IsMagic == magic)
+                    .OrderBy(c => c.Unlock >= p.Division ? 0 : 1).ThenBy(c => random.Next());
+                foreach (CardDef c in kind.Take(magic ? skills : data.Rule("shop_cards") - skills))
                 {
-                    Id = c.Id, Price = data.RuleAt("shop_card_price", c.Rarity - 1), Left = data.RuleAt("shop_card_max", c.Rarity - 1)
-                });
+                    p.ShopCards.Add(new ShopCard
+                    {
+                        Id = c.Id, Price = data.RuleAt("shop_card_price", c.Rarity - 1), Left = data.RuleAt("shop_card_max", c.Rarity - 1)
+                    });
+                }
             }
         }
 

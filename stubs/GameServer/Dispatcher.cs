@@ -162,11 +162,18 @@ namespace GameServerStandIn
 
         static JsonObject Answer(int status, string key, JsonObject body) { return new JsonObject { ["status"] = status, [key] = body }; }
 
-        static DateTime Now { get { return DateTime.UtcNow; } }
+        /// <summary>The server's clock: real time plus the game time the hosts ran ahead of it (Advance).</summary>
+        DateTime Now { get { return DateTime.UtcNow.AddSeconds(state.ClockOffset); } }
 
-        static int Unix { get { return (int)(Now - DateTime.UnixEpoch).TotalSeconds; } }
+        /// <summary>Moves the clock on by seconds of game time that a host ran (its "wait"), so both count timers alike.</summary>
+        public void Advance(double seconds)
+        {
+            lock (gate) state.ClockOffset += seconds;
+        }
 
-        static int SecondsUntil(DateTime t) { return Math.Max(0, (int)Math.Ceiling((t - Now).TotalSeconds)); }
+        int Unix { get { return (int)(Now - DateTime.UnixEpoch).TotalSeconds; } }
+
+        int SecondsUntil(DateTime t) { return Math.Max(0, (int)Math.Ceiling((t - Now).TotalSeconds)); }
 
         static string Bool(bool b) { return b ? "true" : "false"; }
 
@@ -434,7 +441,8 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// Creates the account of a device, or returns the one the device (or the Facebook id) already has.
+        /// Creates the account of a device, or returns the one the device (or the Facebook id) already has,
+        /// which keeps its name.
         /// </summary>
         JsonObject Register(Form f)
         {
@@ -445,7 +453,7 @@ namespace GameServerStandIn
             if (p == null && state.Devices.TryGetValue(device, out id)) p = state.Players[id];
             if (p == null) p = NewPlayer();
             state.Devices[device] = p.Id;
-            if (f.S("nombre") != string.Empty) p.Name = f.S("nombre");
+            if (p.Name == string.Empty) p.Name = f.S("nombre");
             if (fbId != string.Empty)
             {
                 p.FbId = fbId;
@@ -458,7 +466,7 @@ namespace GameServerStandIn
 
         JsonObject RecoverFacebook(Form f)
         {
-            Player p = state.Players.Values.FirstOrDefault(x => x.FbId == f.S("fbID") && x.FbId != "0");
+            Player p = state.Players.Values.FirstOrDefault(x => x.FbId == f.S("fbID") && x.FbId != string.Empty);
             if (p == null) return Status(NotDone);
             state.Devices[f.S("device") != string.Empty ? f.S("device") : f.S("deviceuid")] = p.Id;
             return Status(Ok0);

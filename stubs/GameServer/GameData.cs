@@ -206,6 +206,8 @@ namespace GameServerStandIn
             cfg["config_starPoints"] = stars;
             cfg["config_boxesDivision"] = Root["divisions"].DeepClone();
             cfg["textos"] = Texts(language);
+            // The language the player chose is the client's from then on.
+            if (language != null) cfg["config_idioma_por_defecto"] = language;
             return cfg;
         }
 

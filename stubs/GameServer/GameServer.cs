@@ -43,6 +43,12 @@ namespace GameServerStandIn
             try { listener.Close(); } catch (Exception) { }
         }
 
+        /// <summary>The game time a host ran (its waits) passes on the server's clock too.</summary>
+        public void AdvanceClock(double seconds)
+        {
+            dispatcher.Advance(seconds);
+        }
+
         static int FreePort()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -77,8 +83,10 @@ namespace GameServerStandIn
                 {
                     ReadFields(reader.ReadToEnd(), form);
                 }
-                // "relay" tells a host started with --server where the Photon relay listens.
-                byte[] body = Encoding.UTF8.GetBytes(key == "relay" ? relay : dispatcher.Handle(key, form));
+                // "relay" tells a host started with --server where the Photon relay listens; "clock?advance=S"
+                // moves the clock on by the game time such a host ran.
+                if (key == "clock") AdvanceClock(double.Parse(form.S("advance"), System.Globalization.CultureInfo.InvariantCulture));
+                byte[] body = Encoding.UTF8.GetBytes(key == "relay" ? relay : key == "clock" ? string.Empty : dispatcher.Handle(key, form));
                 response.StatusCode = 200;
                 response.ContentType = "application/json; charset=utf-8";
                 response.ContentLength64 = body.Length;

@@ -27,7 +27,7 @@ namespace GameServerStandIn
     public class Player
     {
         public int Id;
-        public string Ticket, Name = string.Empty, FbId = "0", FbName, Email, Language = "en", DeviceToken;
+        public string Ticket, Name = string.Empty, FbId = string.Empty, FbName, Email, Language = "en", DeviceToken;
         public int Coins, Cash, Experience, Stars, Goals, Division;
         public Dictionary<int, OwnedCard> Cards = new Dictionary<int, OwnedCard>();
         public Slot[] Slots;
@@ -74,5 +74,6 @@ namespace GameServerStandIn
         public Dictionary<string, KeyValuePair<int, string>> PendingPayments = new Dictionary<string, KeyValuePair<int, string>>();
         public int NextPlayer = 1, NextClub = 1, NextMessage = 1, NextReplay = 1, NextPayment = 1;
         public DateTime Started = DateTime.UtcNow;
+        public double ClockOffset;   // seconds of game time the hosts ran ahead of real time (Dispatcher.Advance)
     }
 }

@@ -124,6 +124,9 @@ namespace UnityEngine
 
         public bool isInitialized { get { return isActiveAndEnabled; } }
 
+        /// <summary>Host only: the key of the default state, entered each time the Animator becomes active and enabled.</summary>
+        public const string Entry = "Entry";
+
         public void Play(string stateName) { lastState = stateName; Fire(stateName); }
         public void SetBool(string name, bool value) { parameters[name] = value; Fire(name + "=" + value.ToString().ToLowerInvariant()); }
         public void SetInteger(string name, int value) { parameters[name] = value; Fire(name + "=" + value); }
@@ -134,6 +137,8 @@ namespace UnityEngine
         {
             events.Add(new AnimationEvent { key = key, time = time, function = function, argument = argument });
         }
+
+        internal void Enter() { lastState = Entry; Fire(Entry); }
 
         void Fire(string key)
         {

@@ -294,6 +294,7 @@ namespace UnityEngine
             if (deferDepth > 0 || go.destroyed || !go.activeInHierarchy) return;
             foreach (Component c in go.components.ToArray())
                 if (c is MonoBehaviour mb) ActivateBehaviour(mb);
+                else if (c is Animator a && a.enabledSelf) a.Enter();
             foreach (Transform child in go.tr.children.ToArray())
                 if (child.go.selfActive) Activate(child.go);
         }
@@ -334,6 +335,7 @@ namespace UnityEngine
         {
             if (b.enabledSelf == value) return;
             b.enabledSelf = value;
+            if (value && b is Animator a && deferDepth == 0 && a.go != null && a.go.activeInHierarchy) a.Enter();
             if (!(b is MonoBehaviour mb) || !mb.awoken || mb.destroyed || deferDepth > 0 || !mb.go.activeInHierarchy) return;
             MessageSet m = Messages(mb.GetType());
             if (value && !mb.running)

@@ -159,7 +159,7 @@ namespace UnityEngine
 
     public enum KeyCode { Escape = 27, Q = 113, W = 119 }
 
-    public enum TouchPhase { Began = 0, Ended = 3 }
+    public enum TouchPhase { Began = 0, Moved = 1, Ended = 3 }
 
     public struct Touch
     {
@@ -167,7 +167,10 @@ namespace UnityEngine
         public Vector2 position { get; internal set; }
     }
 
-    /// <summary>The mouse and keys as the host set them for this frame; no touches.</summary>
+    /// <summary>
+    /// The mouse and keys as the host set them for this frame. The pointer is also the one finger of a touch
+    /// screen: a touch that begins on the press frame, moves while held and ends on the release frame.
+    /// </summary>
     public static class Input
     {
         static Vector3 nextPosition;
@@ -177,9 +180,12 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get; private set; }
-        public static int touchCount { get { return 0; } }
-        public static Touch[] touches { get { return new Touch[0]; } }
-        public static Touch GetTouch(int index) { return default(Touch); }
+        public static int touchCount { get { return down || up || MouseHeld ? 1 : 0; } }
+        public static Touch[] touches { get { return touchCount == 0 ? new Touch[0] : new[] { GetTouch(0) }; } }
+        public static Touch GetTouch(int index)
+        {
+            return new Touch { phase = down ? TouchPhase.Began : up ? TouchPhase.Ended : TouchPhase.Moved, position = mousePosition };
+        }
         public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
         public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }

@@ -1,0 +1,216 @@
+// Scene "Home", the hub: the header with its settings popup, the news, offer wall and Play Games buttons,
+// the footer laid out along the bottom (a drag across it is a swipe), the popups of the season ranking, the
+// season-end and header rewards, the news, the goalkeeper choice and the rating, and the division browser
+// with its stadiums and division info popup. Buttons are wired as in the scene; popups start hidden.
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+using System.Collections.Generic;
+
+static partial class HomeScene
+{
+    // SettingsPopUpManager.languageSelect and GetLanguageIndex: en fr pt es it de ar hr tr, in index order.
+    static readonly string[] Languages = { "English", "Français", "Português", "Español", "Italiano", "Deutsch", "العربية", "Hrvatski", "Türkçe" };
+
+    // The division browser's swipe clips (DivisionSection triggers "MoveLeft"/"MoveRight") end with the event
+    // settingsAfterMove, after this many seconds.
+    const float DivisionSwipeClip = 0.5f;
+
+    /// <summary>The music, awake before the Home section announces itself (MusicManager starts playing then).</summary>
+    static void Music()
+    {
+        GameObject go = B.Obj("Music");
+        B.Add<MusicManager>(go, m => m.mySource = go.AddComponent<AudioSource>());
+    }
+
+    static HeaderMenu Header(GameObject canvas)
+    {
+        GameObject go = B.Obj("Header", canvas);
+        return B.Add<HeaderMenu>(go, h =>
+        {
+            h.homeBackButton = B.Button(go, "HomeBackButton", () => Object.FindObjectOfType<SectionManager>().GoHome()).gameObject;
+            h.facebookButton = B.Button(go, "FacebookConnectButton", h.FacebookConnect).gameObject;
+            B.Button(go, "SettingsButton", h.showSettingsPopUp);
+            h.settingsPopUp = Settings(go);
+            h.KeeperPopUp = B.Obj("KeeperPopUp", go);
+            h.KeeperPopUp.AddComponent<Animator>();
+        });
+    }
+
+    /// <summary>The settings popup, hidden; its Start runs when HeaderMenu first shows it.</summary>
+    static SettingsPopUpManager Settings(GameObject parent)
+    {
+        GameObject go = B.Obj("SettingsPopUp", parent, false);
+        return B.Add<SettingsPopUpManager>(go, s =>
+        {
+            s.popUpSettings = go;
+            s.facebookButton = B.Button(go, "FacebookLoginButton", s.facebookBtn);
+            s.musicOnButton = B.Button(go, "MusicOnButton", s.MusicOnBtn);
+            s.musicOffButton = B.Button(go, "MusicOffButton", s.MusicOffBtn);
+            s.effectsOnButton = B.Button(go, "EffectsOnButton", s.EffectsOnBtn);
+            s.effectsOffButton = B.Button(go, "EffectsOffButton", s.EffectsOffBtn);
+            B.Button(go, "SupportButton", s.OpenSupport);
+            B.Button(go, "CloseButton", s.CloseBtn);
+            s.languageButton = B.Button(go, "LanguageButton", s.languageBtn);
+            s.selectLanguage = B.Obj("SelectLanguage", go);
+            s.languages = new Image[Languages.Length];
+            for (int i = 0; i < Languages.Length; i++)
+            {
+                int index = i;
+                GameObject row = B.Obj("Language" + i, s.selectLanguage);
+                s.languages[i] = row.AddComponent<Image>();
+                row.AddComponent<Button>().onClick.AddListener(() => s.languageSelect(index));
+                B.Text(row, "Label", Languages[i]);
+            }
+        });
+    }
+
+    /// <summary>The buttons footer: one per section along the bottom of the screen.</summary>
+    static void Footer(GameObject footer, SectionManager sections, MenuSection[] order)
+    {
+        for (int i = 0; i < order.Length; i++)
+        {
+            MenuSection s = order[i];
+            B.Button(footer, s.name + "Button", () => sections.LoadSection(s)).transform.localPosition = new Vector3(-400 + 200 * i, -900, 0);
+        }
+    }
+
+    /// <summary>The Home section's news button and HomeManager's offer wall and Play Games buttons.</summary>
+    static void HubPanel(GameObject panel, HomeManager m)
+    {
+        GameObject news = B.Obj("NewsButton", panel);
+        B.Add<NewsButtonManager>(news, n => n.buttonHolder = B.Button(news, "OpenNewsButton", n.OpenNews).gameObject);
+        m.freeCoinsButton = B.Button(panel, "FreeCoinsButton", m.OpenOfferWall).gameObject;
+        m.playServicesLoginBtn = B.Button(panel, "PlayGamesButton", m.LoadPlayServices).gameObject;
+        m.leaderBoardBtn = B.Button(panel, "LeaderboardButton", m.LoadLeaderBoard).gameObject;
+        m.achievmenetsBtn = B.Button(panel, "AchievementsButton", m.LoadAchievements).gameObject;
+    }
+
+    static GameObject Hidden(GameObject parent, string name) { return B.Obj(name, parent, false); }
+
+    static void HubPopUps(GameObject popups)
+    {
+        GameObject ranking = B.Obj("SeasonUserRanking", popups);
+        B.Add<SeasonUserRankingManager>(ranking, m =>
+        {
+            m.holder = Hidden(ranking, "Holder");
+            m.darkBg = Hidden(ranking, "DarkBg");
+            m.membersHolder = B.Obj("Members", m.holder);
+            m.elementPrefab = B.Prefab<SeasonUserRankingElement>("SeasonUserRankingElement");
+            B.Button(m.holder, "CloseButton", m.ClosePopUp);
+        });
+        GameObject ranks = B.Obj("SeasonRank", popups);
+        B.Add<SeasonRankManager>(ranks, m =>
+        {
+            m.holder = Hidden(ranks, "Holder");
+            m.darkBg = Hidden(ranks, "DarkBg");
+            m.darkBgBox = Hidden(ranks, "DarkBgBox");
+            m.popUpBoxHolder = Hidden(ranks, "BoxPopUp");
+            m.membersHolder = B.Obj("Ranges", m.holder);
+            m.elementPrefab = B.Prefab<SeasonRankElement>("SeasonRankElement", e => B.Button(e.gameObject, "BoxButton", e.OpenBoxPopUp));
+            m.rankImages = B.Blanks(6);   // indexed by rank level 0..5
+            B.Button(m.holder, "MyRewardButton", m.OpenMyBoxRewardPopUp);
+            B.Button(m.holder, "CloseButton", m.ClosePopUp);
+            B.Button(m.popUpBoxHolder, "CloseButton", m.ClosePopUpBox);
+        });
+        GameObject end = B.Obj("SeasonEndReward", popups);
+        B.Add<SeasonEndRewardManager>(end, m =>
+        {
+            m.bg = Hidden(end, "Bg");
+            m.holder = Hidden(end, "Holder");
+            B.Button(m.holder, "OpenRewardButton", m.OpenReward);
+            B.Button(m.holder, "CloseButton", m.Close);
+        });
+        GameObject reward = B.Obj("RewardOverlay", popups);
+        B.Add<RewardOverlayManager>(reward, m =>
+        {
+            m.bg = Hidden(reward, "Bg");
+            m.holder = Hidden(reward, "Holder");
+            B.Button(m.holder, "CloseButton", m.Close);
+        });
+        GameObject news = B.Obj("News", popups);
+        B.Add<NewsManager>(news, m =>
+        {
+            m.holder = Hidden(news, "Holder");
+            m.newsHolder = B.Obj("List", m.holder);
+            m.elementPrefab = B.Prefab<NewsElement>("NewsElement", e => B.Button(e.gameObject, "LinkButton", e.OpenLink));
+            m.newsImageTypes = B.Blanks(3);   // indexed by NewsType - 1
+            B.Button(m.holder, "CloseButton", m.Close);
+        });
+        GameObject keepers = B.Obj("KeeperSelector", popups);
+        B.Add<KeeperSelectorManager>(keepers, m =>
+        {
+            m.panelHolder = Hidden(keepers, "Panel");
+            m.gridHolder = B.Obj("Grid", m.panelHolder).transform;
+            m.keeperPrefab = B.Prefab<KeeperGridItem>("KeeperGridItem");
+            B.Button(m.panelHolder, "CloseButton", m.Close);
+        });
+        GameObject rate = B.Obj("Rate", popups);
+        B.Add<RateManager>(rate, m =>
+        {
+            m.darkBg = Hidden(rate, "DarkBg");
+            m.askObject = Hidden(rate, "Ask");
+            B.Button(m.askObject, "YesButton", m.RatePossitive);
+            B.Button(m.askObject, "NoButton", m.RateNegative);
+            m.possitiveObject = Hidden(rate, "Positive");
+            B.Button(m.possitiveObject, "RateButton", m.GoToStoreAndRate);
+            B.Button(m.possitiveObject, "LaterButton", m.RateLaterFromPossitive);
+            m.negativeObject = Hidden(rate, "Negative");
+            B.Button(m.negativeObject, "SupportButton", m.RateNegativeToZendesk);
+            B.Button(m.negativeObject, "LaterButton", m.RateLaterFromNegative);
+        });
+    }
+
+    // ------------------------------------------------------------------ divisions
+
+    /// <summary>
+    /// The division browser: two panels (the shown one and the one swiped in) that hand stadiums and cards
+    /// over through shared holders, the arrows, the division info popup and the player info popup.
+    /// </summary>
+    static DivisionSectionManager DivisionManager(GameObject parent, DivisionSection section, GameObject cardInfo)
+    {
+        Animator anim = section.GetComponent<Animator>();
+        anim.AddEvent("MoveLeft", DivisionSwipeClip, "settingsAfterMove");
+        anim.AddEvent("MoveRight", DivisionSwipeClip, "settingsAfterMove");
+        GameObject go = B.Obj("DivisionSectionManager", parent, false);
+        return B.Add<DivisionSectionManager>(go, d =>
+        {
+            d.divSection = section;
+            d.popUpPlayerInfo = cardInfo;
+            // Stadiums waiting to be shown (the neighbours) and the ones handed from panel to panel.
+            d.extraStadiumsParent = B.Obj("ExtraStadiums", go);
+            GameObject main = B.Obj("MainStadiums", go);
+            d.mypanel = DivisionPanel(go, "Panel1", main, d.extraStadiumsParent);
+            d.mypanel2 = DivisionPanel(go, "Panel2", main, d.extraStadiumsParent);
+            // The swiped-in panel's cards are carried over to the shown panel.
+            d.cardParent = d.mypanel.GetComponent<DivisionObjectScript>().cardParent;
+            // openArrows shows child 0 (towards division 9) and child 1 (towards division 1).
+            d.arrowsParent = B.Obj("Arrows", go);
+            B.Button(d.arrowsParent, "LeftArrow", section.MoveLeft);
+            B.Button(d.arrowsParent, "RightArrow", section.MoveRight);
+            B.Button(go, "DivisionInfoButton", d.openDivisionInfo);
+            d.popUpPlayerInfoParent = Hidden(go, "PopUps");
+            B.Button(d.popUpPlayerInfoParent, "CloseButton", d.closePopUp);
+            d.popUpDivisionInfo = Hidden(d.popUpPlayerInfoParent, "PopUpDivisionInfo");
+            B.Add<PopupDivisionScript>(d.popUpDivisionInfo, p =>
+            {
+                p.boxImages = Images(d.popUpDivisionInfo, "BoxImage", 3);
+                p.boxCardNumberTexts = new List<TextMeshProUGUI>(B.Children<TextMeshProUGUI>(d.popUpDivisionInfo, "BoxCards", 3));
+            });
+            B.Add<DivisionOverlayScript>(d.divOverlay = Hidden(go, "DivisionOverlay"));
+        });
+    }
+
+    static GameObject DivisionPanel(GameObject parent, string name, GameObject main, GameObject extra)
+    {
+        GameObject go = B.Obj(name, parent);
+        B.Add<DivisionObjectScript>(go, d =>
+        {
+            d.mainStadium = main;
+            d.extraStadiumsParent = extra;
+            d.cardLineupPrefab = B.Prefab<LineupCard>("DivisionCard");
+            d.cardLineupLockedPrefab = B.Prefab<LineupCard>("DivisionCardLocked");
+        }, "stadiumObject");
+        return go;
+    }
+}

@@ -1,0 +1,138 @@
+// Scene "Home", the Shop section: ShopManager with its grids (one tile per item of the shop and store data
+// that Loading received, since the tiles are filled by index), the popups it opens (cash pack, card detail,
+// box, not enough resources), the timed offer, and the level progression of the card info popup.
+// The tiles stand apart from the rest of the scene so that `press` reaches each one (e.g. `press CardTile0`);
+// the popups' buttons are wired to the methods the inspector would name (ShopManager.BuyProduct, ...).
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+
+static partial class HomeScene
+{
+    static void ShopPanel(GameObject panel, GameObject cardInfo)
+    {
+        // The managers sit beside the panel, not in it: they go on hearing BuyCash (MoveToCash waits for the
+        // section to come in) and the shop countdown while another section is shown and the panel is hidden.
+        GameObject section = panel.transform.parent.gameObject;
+        GameObject go = B.Obj("ShopManager", section);
+        B.Add<ShopManager>(go, m =>
+        {
+            m.colors = new Color[4];
+            // MoveToCash scrolls the ScrollRect that holds the content.
+            GameObject scroll = B.Obj("ShopScroll", panel);
+            scroll.transform.localPosition = new Vector3(1000f, 0f, 0f);
+            scroll.AddComponent<ScrollRect>();
+            m.scrollContent = B.Obj("Content", scroll);
+            int cards = ShopManager.players.Count;
+            m.CashGrid = Grid(m.scrollContent, "Cash", 0, ShopManager.cash.Count, t => t.openPopUpCash);
+            m.BoxesGrid = Grid(m.scrollContent, "Box", 1, ShopManager.boxes.Count, t => t.openPopUpBox);
+            m.NormalCardsGrid = Grid(m.scrollContent, "Card", 2, cards, t => () => t.openPopUpCard());
+            m.SundayCardsGrid = Grid(m.scrollContent, "SundayCard", 3, cards, t => () => t.openPopUpCard());
+            m.CoinsGrid = Grid(m.scrollContent, "Coins", 4, IAPManager.products.Count, t => t.openPopUpCoins);
+
+            // The popups sit on a dark background; closing it closes them.
+            m.popUpBG = B.Obj("PopUpBG", panel, false);
+            m.popUpHolder = B.Obj("PopUp", m.popUpBG);
+            m.buyCash = B.Button(m.popUpHolder, "BuyCashButton", m.BuyProduct).gameObject;
+            m.buyCoins = B.Button(m.popUpHolder, "BuyCoinsButton", m.BuyProduct).gameObject;
+            B.Button(m.popUpHolder, "CloseButton", m.closePopUp);
+            m.detailedPopUpHolder = DetailedPopUp(m);
+            m.boxPopUpHolder = B.Obj("BoxPopUp", m.popUpBG);
+            m.boxBuyBtn = B.Button(m.boxPopUpHolder, "BuyBoxButton", m.BuyProduct).gameObject;
+            m.boxCancelBtn = B.Button(m.boxPopUpHolder, "CancelBoxButton", m.closePopUp).gameObject;
+            m.popUpPlayerInfo = cardInfo;
+
+            // Over the popups: "go to the shop" closes it and scrolls to the cash packs.
+            m.notEnoughResourcesPanel = B.Obj("NotEnoughResources", panel, false);
+            m.notEnoughResourcesTitle = B.Text(m.notEnoughResourcesPanel, "Title");
+            m.notEnoughResourcesMessage = B.Text(m.notEnoughResourcesPanel, "Message");
+            Button goShop = B.Button(m.notEnoughResourcesPanel, "GoToShopButton", m.CloseNotEnoughResources);
+            goShop.onClick.AddListener(() => Object.FindObjectOfType<HeaderMenu>().GoToBuyCash());
+            B.Button(m.notEnoughResourcesPanel, "CloseNotEnoughButton", m.CloseNotEnoughResources);
+        });
+        OfferPanel(section, panel);
+    }
+
+    /// <summary>
+    /// A row of shop tiles at its own height, one ShopItem a tile; a press on a tile (or on its buy button)
+    /// opens it as its button in the scene does.
+    /// </summary>
+    static GameObject Grid(GameObject parent, string name, int row, int tiles, System.Func<ShopItem, UnityAction> open)
+    {
+        GameObject grid = B.Obj(name + "Grid", parent);
+        grid.transform.localPosition = new Vector3(0f, -150f * row, 0f);
+        for (int i = 0; i < tiles; i++)
+        {
+            GameObject tile = B.Obj(name + "Tile" + i, grid);
+            tile.transform.localPosition = new Vector3(150f * i, 0f, 0f);
+            tile.AddComponent<Image>();
+            ShopItem item = tile.AddComponent<ShopItem>();
+            UnityAction click = open(item);
+            tile.AddComponent<Button>().onClick.AddListener(click);
+            // A skill card hides the parents of its attack and defence labels.
+            item.playerAttack = B.Text(B.Obj("Attack", tile), "Value");
+            item.playerDefense = B.Text(B.Obj("Defense", tile), "Value");
+            item.buyBtn = B.Button(tile, "BuyButton", click);
+            B.Fill(item);
+        }
+        return grid;
+    }
+
+    /// <summary>The card detail popup: buy one, buy all, card info.</summary>
+    static GameObject DetailedPopUp(ShopManager m)
+    {
+        GameObject go = B.Obj("DetailedPopUp", m.popUpBG, false);
+        go.AddComponent<Animator>();   // "animate_buy_player" after a purchase
+        B.Add<DetailedShopPopupScript>(go, d =>
+        {
+            d.colors = new Color[4];
+            // Exactly four extra images are filled.
+            d.extraMagicMainImages = Images(go, "ExtraMagicImage", 4);
+            d.extraMagicRarities = Images(go, "ExtraMagicRarity", 4);
+            d.extraplayerRarityBG = Images(go, "ExtraPlayerRarityBG", 4);
+            d.extraplayerRarityBorder = Images(go, "ExtraPlayerRarityBorder", 4);
+        });
+        B.Button(go, "BuyOneButton", m.BuyProduct);
+        B.Button(go, "BuyAllButton", m.BuyProductBulk);
+        B.Button(go, "CardInfoButton", m.openPlayerInfo);
+        B.Button(go, "CloseDetailButton", m.closePopUp);
+        return go;
+    }
+
+    /// <summary>The timed offer: its items are instantiated into the grid; one of the two buy buttons shows.</summary>
+    static void OfferPanel(GameObject section, GameObject panel)
+    {
+        GameObject go = B.Obj("OfferManager", section);
+        B.Add<OfferManager>(go, o =>
+        {
+            o.offerObject = B.Obj("Offer", panel);
+            o.gridParent = B.Obj("Items", o.offerObject).transform;
+            o.buttonResources = B.Button(o.offerObject, "BuyOfferButton", o.BuyOfferResources);
+            o.buttonIAP = B.Button(o.offerObject, "BuyOfferIAPButton", o.OpenRealMoneyPayment);
+            o.smallItemPrefab = OfferItemPrefab("OfferItemSmall");
+            o.bigItemPrefab = OfferItemPrefab("OfferItemBig");
+            o.plusItemPrefab = B.Keep(B.Prefab("OfferItemPlus"));
+        });
+    }
+
+    static GameObject OfferItemPrefab(string name)
+    {
+        GameObject go = B.Prefab(name);
+        go.AddComponent<Image>();
+        OfferItem item = B.Add<OfferItem>(go);
+        go.AddComponent<Button>().onClick.AddListener(item.OpenPopUpBox);   // a box item shows what it holds
+        return B.Keep(go);
+    }
+
+    /// <summary>
+    /// The card info popup's buttons: its level progression (PopUpPlayerShop.ShowPlayerInfo asks getCardInfo,
+    /// whose answer fills the carousel found in the scene: the lineup popup's LevelCarousel) and close.
+    /// </summary>
+    static void CardProgression(GameObject infoPopUp)
+    {
+        PopUpPlayerShop info = infoPopUp.GetComponent<PopUpPlayerShop>();
+        B.Button(infoPopUp, "LevelsButton", info.ShowPlayerInfo).transform.localPosition = new Vector3(-150f, -300f, 0f);
+        B.Button(infoPopUp, "CloseInfoButton", info.CloseThis).transform.localPosition = new Vector3(150f, -300f, 0f);
+        LevelCarousel(infoPopUp);
+    }
+}
