@@ -74,6 +74,12 @@ public static class Host
             catch (Exception) { Console.WriteLine("No Photon relay at " + ServerUrl); }
         }
         Console.WriteLine("Server: " + ServerUrl);
+        // The Facebook stand-in's profile pictures are served by the server stand-in.
+        if (Environment.GetEnvironmentVariable("GAME_FB_PICTURE_URL") == null)
+            Environment.SetEnvironmentVariable("GAME_FB_PICTURE_URL", ServerUrl.TrimEnd('/') + "/picture/");
+        // Tapjoy's server credits the offer wall's coins to the game's server (its currency callback).
+        if (Environment.GetEnvironmentVariable("GAME_TAPJOY_CALLBACK") == null)
+            Environment.SetEnvironmentVariable("GAME_TAPJOY_CALLBACK", ServerUrl.TrimEnd('/') + "/tapjoy");
 
         using (TextReader input = script != null ? new StreamReader(script) : Console.In)
         {

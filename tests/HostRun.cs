@@ -84,6 +84,12 @@ public sealed class HostRun
         return output + errors.Result;
     }
 
+    /// <summary>A PlayerPrefs value this device's sessions stored (null if none).</summary>
+    public string Pref(string key)
+    {
+        return System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(DataDir, "playerprefs-" + Device + ".json")))[key]?.ToString();
+    }
+
     /// <summary>Sets a PlayerPrefs int in this device's data folder, as an earlier session would have.</summary>
     public void SetPref(string key, int value)
     {

@@ -13,7 +13,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-static class GameScene
+public static class GameScene
 {
     /// <summary>The objects a builder may want to extend after BuildMatch.</summary>
     public sealed class Match
@@ -96,7 +96,11 @@ static class GameScene
         gm.countDownUser = B.Obj("CountDownUser", gm.parentUI).AddComponent<Image>();
         gm.countDownRival = B.Obj("CountDownRival", gm.parentUI).AddComponent<Image>();
         B.Child<ManaBar>(gm.parentUI, "ManaBar", b => b.manaPoints = B.Children<Image>(b.gameObject, "ManaPoint", 5));
-        TEndTurn endTurn = B.Child<TEndTurn>(m.Canvas, "EndTurn", e => e.endTurnButton = At(B.Button(e.gameObject, "EndTurnButton", gm.EndTurn), 1200f, 400f));
+        B.Child<TEndTurn>(m.Canvas, "EndTurn", e =>
+        {
+            e.endTurnButton = At(B.Button(e.gameObject, "EndTurnButton", gm.EndTurn), 1200f, 400f);
+            e.endTurnButton.GetComponentInChildren<I18N>().section = "buttons";
+        });
         B.Fill(gm);
 
         m.Mulligan = Mulligan(m.Canvas, gm);
@@ -209,7 +213,7 @@ static class GameScene
         });
     }
 
-    static Keeper Keeper(GameObject board, string name, Player owner, float y)
+    public static Keeper Keeper(GameObject board, string name, Player owner, float y)
     {
         GameObject go = At(B.Obj(name, board), 640f, y);
         go.AddComponent<BoxCollider>().size = new Vector3(160f, 80f, 1f);
@@ -222,7 +226,7 @@ static class GameScene
     }
 
     /// <summary>A token prefab: PlayerToken with its renderers and effects, a collider, and its name for the commands.</summary>
-    static GameObject Token(string name)
+    public static GameObject Token(string name)
     {
         GameObject go = B.Prefab(name);
         go.AddComponent<BoxCollider>().size = new Vector3(140f, 140f, 1f);
@@ -358,6 +362,8 @@ static class GameScene
         GameObject go = At(B.Obj("FinalScreen", canvas), 640f, 360f);
         B.Add<FinalScreenManager>(go, f =>
         {
+            f.infoText = B.Obj("InfoText", go).AddComponent<Text>();
+            f.infoText.gameObject.AddComponent<I18N>().section = "endgame";
             f.endGameLayout = B.Obj("EndGameLayout", go);
             f.endGameLayout.AddComponent<Animator>();   // "state": 1 win, 2 draw, 3 lose, 4 division up
             B.Add<EndGameAnimation>(f.endGameLayout);
@@ -388,6 +394,7 @@ class HostName : MonoBehaviour
         if (token != null && token.owner != null)
         {
             BoardManager board = FindObjectOfType<BoardManager>();
+            if (board == null) return;
             bool user = token.owner is UserPlayer;
             int place = System.Array.IndexOf((user ? board.userCell : board.rivalCell).GetTokens(), token);
             name = (user ? "UserToken" : "RivalToken") + (place < 0 ? "Out" : (place + 1).ToString());

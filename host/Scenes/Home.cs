@@ -121,7 +121,7 @@ static partial class HomeScene
         BoxPopUps(popups);   // HomeBoxes.cs
         LineupPopUps(popups);   // the skill info popup and the card level-up overlays (HomeLineup.cs)
         HubPopUps(popups);   // HomeHub.cs
-        B.Add<ReceivedCardsOverlay>(B.Obj("ReceivedCards", popups), o => o.card = B.Child<LineupCard>(o.gameObject, "Card"));
+        B.Add<ReceivedCardsOverlay>(B.Obj("ReceivedCards", popups), o => o.card = ClubCard(o.gameObject));
     }
 
     /// <summary>The card info popup of the shop, the chat and the division cards.</summary>

@@ -81,8 +81,14 @@ static partial class HomeScene
     /// <summary>A card request row shows the requested card as a LineupCard.</summary>
     static void RequestRow(ChatCardScript row)
     {
-        row.card = B.Child<LineupCard>(row.gameObject, "Card", c => { c.attack = Stat<TextMeshProUGUI>(c.gameObject, "Attack"); c.defense = Stat<TextMeshProUGUI>(c.gameObject, "Defense"); }).gameObject;
+        row.card = ClubCard(row.gameObject).gameObject;
         row.donateButton = B.Button(row.gameObject, "DonateButton", row.DonateCard);
+    }
+
+    /// <summary>The card of a request row or of the received-cards overlay (ReceivedCardsOverlay, in the popups).</summary>
+    static LineupCard ClubCard(GameObject parent)
+    {
+        return B.Child<LineupCard>(parent, "Card", c => { c.attack = Stat<TextMeshProUGUI>(c.gameObject, "Attack"); c.defense = Stat<TextMeshProUGUI>(c.gameObject, "Defense"); });
     }
 
     /// <summary>A card of the ask-card popup; its want button asks the club for it.</summary>

@@ -75,7 +75,7 @@ static partial class HomeScene
         }
     }
 
-    /// <summary>The Home section's news button and HomeManager's offer wall and Play Games buttons.</summary>
+    /// <summary>The Home section's news button and HomeManager's offer wall and Play Games buttons, in a row above the boxes.</summary>
     static void HubPanel(GameObject panel, HomeManager m)
     {
         GameObject news = B.Obj("NewsButton", panel);
@@ -84,6 +84,8 @@ static partial class HomeScene
         m.playServicesLoginBtn = B.Button(panel, "PlayGamesButton", m.LoadPlayServices).gameObject;
         m.leaderBoardBtn = B.Button(panel, "LeaderboardButton", m.LoadLeaderBoard).gameObject;
         m.achievmenetsBtn = B.Button(panel, "AchievementsButton", m.LoadAchievements).gameObject;
+        GameObject[] row = { news, m.freeCoinsButton, m.playServicesLoginBtn, m.leaderBoardBtn, m.achievmenetsBtn };
+        for (int i = 0; i < row.Length; i++) row[i].transform.localPosition = new Vector3(-400 + 200 * i, 500, 0);
     }
 
     static GameObject Hidden(GameObject parent, string name) { return B.Obj(name, parent, false); }

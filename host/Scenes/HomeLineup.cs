@@ -21,27 +21,31 @@ static partial class HomeScene
             h.img = h.gameObject.AddComponent<Image>();
             h.img.enabled = false;
         });
-        GameObject go = B.Obj("LineUpManager", panel);
-        go.transform.localPosition = LineupAt;
+        // The cards and controls are in the panel, which the section shows and hides. LineUpManager sits beside
+        // the panel: still enabled when the section is left, it hears SectionUnLoaded and stores the lineup.
+        GameObject content = At(B.Obj("LineupContent", panel), LineupAt.x, LineupAt.y);
+        GameObject go = At(B.Obj("LineUpManager", panel.transform.parent.gameObject), LineupAt.x, LineupAt.y);
         LineUpManager manager = B.Add<LineUpManager>(go, m =>
         {
             m.cardLineup = LineupCardPrefab();
             m.cardLocked = LockedCardPrefab();
-            m.lineupGrid = At(B.Obj("LineupGrid", go), 0f, 0f);
-            m.lineupMagicGrid = At(B.Obj("LineupMagicGrid", go), 300f, 0f);
-            m.unlockedGrid = At(B.Obj("UnlockedGrid", go), 600f, 0f);
-            m.lockedGrid = At(B.Obj("LockedGrid", go), 900f, 0f);
+            m.numberOfCards = At(B.Text(content, "NumberOfCards"), -300f, 150f);
+            m.energy = At(B.Text(content, "Energy"), -300f, -150f);
+            m.lineupGrid = At(B.Obj("LineupGrid", content), 0f, 0f);
+            m.lineupMagicGrid = At(B.Obj("LineupMagicGrid", content), 300f, 0f);
+            m.unlockedGrid = At(B.Obj("UnlockedGrid", content), 600f, 0f);
+            m.lockedGrid = At(B.Obj("LockedGrid", content), 900f, 0f);
             m.playerInfoPopUp = popUp;
-            m.popUpBlackBg = B.Obj("PopUpBlackBg", go, false);
-            m.playerInfoNotOwned = At(ShopCardInfo(go, "PlayerInfoNotOwned"), 1600f, 0f);
-            m.notEnoughCashPopUp = At(B.Obj("NotEnoughCashPopUp", go, false), 1300f, 0f);
-            B.Button(m.notEnoughCashPopUp, "GoShopButton", m.ClosePopUpAndGoShop).transform.localPosition = new Vector3(0f, -120f, 0f);
-            B.Button(m.notEnoughCashPopUp, "CloseCashPopUpButton", m.ClosePopUpResources).transform.localPosition = new Vector3(0f, 120f, 0f);
-            m.scroll = B.Obj("Scroll", go).AddComponent<ScrollRect>();
+            m.popUpBlackBg = B.Obj("PopUpBlackBg", content, false);
+            m.playerInfoNotOwned = At(ShopCardInfo(content, "PlayerInfoNotOwned"), 1600f, 0f);
+            m.notEnoughCashPopUp = At(B.Obj("NotEnoughCashPopUp", content, false), 1300f, 0f);
+            At(B.Button(m.notEnoughCashPopUp, "GoShopButton", m.ClosePopUpAndGoShop), 0f, -120f);
+            At(B.Button(m.notEnoughCashPopUp, "CloseCashPopUpButton", m.ClosePopUpResources), 0f, 120f);
+            m.scroll = B.Obj("Scroll", content).AddComponent<ScrollRect>();
         }, "CardPressed");
-        Button sort = At(B.Button(go, "SortingButton"), -300f, 0f);
+        Button sort = At(B.Button(content, "SortingButton"), -300f, 0f);
         sort.onClick.AddListener(B.Add<SortingButton>(sort.gameObject, s => s.grid = manager.unlockedGrid).click);
-        B.Add<LineupTutorialManager>(B.Obj("LineupTutorialManager", go), t =>
+        B.Add<LineupTutorialManager>(B.Obj("LineupTutorialManager", content), t =>
         {
             t.sequencesHolder = B.Obj("Sequences", t.gameObject);
             B.Add<SelectNotLinedUpCardSequence>(B.Obj("SelectCard", t.sequencesHolder, false));

@@ -30,25 +30,25 @@ static partial class HomeScene
             m.SundayCardsGrid = Grid(m.scrollContent, "SundayCard", 3, cards, t => () => t.openPopUpCard());
             m.CoinsGrid = Grid(m.scrollContent, "Coins", 4, IAPManager.products.Count, t => t.openPopUpCoins);
 
-            // The popups sit on a dark background; closing it closes them.
-            m.popUpBG = B.Obj("PopUpBG", panel, false);
+            // The popups sit on a dark background, above the tiles; closing it closes them.
+            m.popUpBG = At(B.Obj("PopUpBG", panel, false), 1400f, 500f);
             m.popUpHolder = B.Obj("PopUp", m.popUpBG);
-            m.buyCash = B.Button(m.popUpHolder, "BuyCashButton", m.BuyProduct).gameObject;
-            m.buyCoins = B.Button(m.popUpHolder, "BuyCoinsButton", m.BuyProduct).gameObject;
-            B.Button(m.popUpHolder, "CloseButton", m.closePopUp);
+            m.buyCash = At(B.Button(m.popUpHolder, "BuyCashButton", m.BuyProduct), -150f, -200f).gameObject;
+            m.buyCoins = At(B.Button(m.popUpHolder, "BuyCoinsButton", m.BuyProduct), 150f, -200f).gameObject;
+            At(B.Button(m.popUpHolder, "CloseButton", m.closePopUp), 300f, 300f);
             m.detailedPopUpHolder = DetailedPopUp(m);
             m.boxPopUpHolder = B.Obj("BoxPopUp", m.popUpBG);
-            m.boxBuyBtn = B.Button(m.boxPopUpHolder, "BuyBoxButton", m.BuyProduct).gameObject;
-            m.boxCancelBtn = B.Button(m.boxPopUpHolder, "CancelBoxButton", m.closePopUp).gameObject;
+            m.boxBuyBtn = At(B.Button(m.boxPopUpHolder, "BuyBoxButton", m.BuyProduct), -150f, -200f).gameObject;
+            m.boxCancelBtn = At(B.Button(m.boxPopUpHolder, "CancelBoxButton", m.closePopUp), 150f, -200f).gameObject;
             m.popUpPlayerInfo = cardInfo;
 
             // Over the popups: "go to the shop" closes it and scrolls to the cash packs.
-            m.notEnoughResourcesPanel = B.Obj("NotEnoughResources", panel, false);
+            m.notEnoughResourcesPanel = At(B.Obj("NotEnoughResources", panel, false), 2400f, 500f);
             m.notEnoughResourcesTitle = B.Text(m.notEnoughResourcesPanel, "Title");
             m.notEnoughResourcesMessage = B.Text(m.notEnoughResourcesPanel, "Message");
-            Button goShop = B.Button(m.notEnoughResourcesPanel, "GoToShopButton", m.CloseNotEnoughResources);
+            Button goShop = At(B.Button(m.notEnoughResourcesPanel, "GoToShopButton", m.CloseNotEnoughResources), -150f, -150f);
             goShop.onClick.AddListener(() => Object.FindObjectOfType<HeaderMenu>().GoToBuyCash());
-            B.Button(m.notEnoughResourcesPanel, "CloseNotEnoughButton", m.CloseNotEnoughResources);
+            At(B.Button(m.notEnoughResourcesPanel, "CloseNotEnoughButton", m.CloseNotEnoughResources), 150f, -150f);
         });
         OfferPanel(section, panel);
     }
@@ -92,10 +92,10 @@ static partial class HomeScene
             d.extraplayerRarityBG = Images(go, "ExtraPlayerRarityBG", 4);
             d.extraplayerRarityBorder = Images(go, "ExtraPlayerRarityBorder", 4);
         });
-        B.Button(go, "BuyOneButton", m.BuyProduct);
-        B.Button(go, "BuyAllButton", m.BuyProductBulk);
-        B.Button(go, "CardInfoButton", m.openPlayerInfo);
-        B.Button(go, "CloseDetailButton", m.closePopUp);
+        At(B.Button(go, "BuyOneButton", m.BuyProduct), -200f, -200f);
+        At(B.Button(go, "BuyAllButton", m.BuyProductBulk), 0f, -200f);
+        At(B.Button(go, "CardInfoButton", m.openPlayerInfo), 200f, -200f);
+        At(B.Button(go, "CloseDetailButton", m.closePopUp), 300f, 300f);
         return go;
     }
 
@@ -105,10 +105,10 @@ static partial class HomeScene
         GameObject go = B.Obj("OfferManager", section);
         B.Add<OfferManager>(go, o =>
         {
-            o.offerObject = B.Obj("Offer", panel);
-            o.gridParent = B.Obj("Items", o.offerObject).transform;
-            o.buttonResources = B.Button(o.offerObject, "BuyOfferButton", o.BuyOfferResources);
-            o.buttonIAP = B.Button(o.offerObject, "BuyOfferIAPButton", o.OpenRealMoneyPayment);
+            o.offerObject = At(B.Obj("Offer", panel), 2400f, -300f);
+            o.gridParent = At(B.Obj("Items", o.offerObject), 0f, 150f).transform;
+            o.buttonResources = At(B.Button(o.offerObject, "BuyOfferButton", o.BuyOfferResources), -150f, -150f);
+            o.buttonIAP = At(B.Button(o.offerObject, "BuyOfferIAPButton", o.OpenRealMoneyPayment), 150f, -150f);
             o.smallItemPrefab = OfferItemPrefab("OfferItemSmall");
             o.bigItemPrefab = OfferItemPrefab("OfferItemBig");
             o.plusItemPrefab = B.Keep(B.Prefab("OfferItemPlus"));

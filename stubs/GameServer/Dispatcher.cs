@@ -92,6 +92,7 @@ namespace GameServerStandIn
                 case "PRINOTRAConfig/refreshTicket": return RefreshTicket(f);
                 case "Users/register": return Register(f);
                 case "Users/recuperarFB": return RecoverFacebook(f);
+                case "tapjoy": return TapjoyCredit(f);
             }
 
             Player p = Resolve(f);
@@ -295,6 +296,8 @@ namespace GameServerStandIn
                 h["seasonReward"] = p.SeasonReward.DeepClone();
                 p.SeasonRewardSent = true;
             }
+            if (p.Reward != null) h["reward"] = p.Reward;
+            p.Reward = null;
             return h;
         }
 
@@ -341,6 +344,7 @@ namespace GameServerStandIn
             u["shop"] = ShopNode(p);
             u["news"] = data.Root["news"].DeepClone();
             if (p.ClubId != 0) u["club"] = ClanNode(state.Clubs[p.ClubId], p, true);
+            if (state.Message != null) u["server_message"] = state.Message.DeepClone();
             r["usuario"] = u;
             JsonArray cards = new JsonArray(), magics = new JsonArray();
             foreach (CardDef c in data.Players) cards.Add(CollectionCard(p, c));
@@ -498,6 +502,32 @@ namespace GameServerStandIn
             state.Tickets.Remove(p.Ticket);
             p.Ticket = null;
             return Status(Ok0);
+        }
+
+        /// <summary>The message of the day, sent with every getData from now on.</summary>
+        public void PostMessage(string title, string message)
+        {
+            lock (gate) state.Message = new JsonObject { ["title"] = title, ["message"] = message };
+        }
+
+        /// <summary>
+        /// Tapjoy's currency callback (GET tapjoy?snuid=&lt;the Tapjoy user id, "version:1:playerId"&gt;&amp;currency=N):
+        /// the player completed an offer of the offer wall; the coins are added and shown with the next header.
+        /// </summary>
+        JsonObject TapjoyCredit(Form f)
+        {
+            Player p;
+            if (!state.Players.TryGetValue(Id(f.S("snuid")), out p)) return Status(NotDone);
+            int amount = f.I("currency") + (p.Reward == null ? 0 : int.Parse((string)p.Reward["amount"]));
+            p.Coins += f.I("currency");
+            p.Reward = new JsonObject { ["type"] = "1", ["amount"] = amount.ToString(), ["title"] = "Free coins" };
+            return Status(Ok0);
+        }
+
+        static int Id(string snuid)
+        {
+            int id;
+            return int.TryParse(snuid.Substring(snuid.LastIndexOf(':') + 1), out id) ? id : -1;
         }
 
         JsonObject SelectLanguage(Player p, Form f)

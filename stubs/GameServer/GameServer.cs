@@ -49,6 +49,20 @@ namespace GameServerStandIn
             dispatcher.Advance(seconds);
         }
 
+        /// <summary>The Photon relay drops its clients (a restart of the Photon server); they connect again.</summary>
+        public void DropPhotonClients()
+        {
+            PhotonRelay.DropAll(int.Parse(relay.Substring(relay.LastIndexOf(':') + 1)));
+        }
+
+        /// <summary>The operators post a message of the day: the players see it when they next start the game.</summary>
+        public void PostMessage(string title, string message)
+        {
+            dispatcher.PostMessage(title, message);
+        }
+
+        const string Picture = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==";
+
         static int FreePort()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -87,8 +101,15 @@ namespace GameServerStandIn
                 // moves the clock on by the game time such a host ran.
                 if (key == "clock") AdvanceClock(double.Parse(form.S("advance"), System.Globalization.CultureInfo.InvariantCulture));
                 byte[] body = Encoding.UTF8.GetBytes(key == "relay" ? relay : key == "clock" ? string.Empty : dispatcher.Handle(key, form));
-                response.StatusCode = 200;
                 response.ContentType = "application/json; charset=utf-8";
+                // "picture/<id>": the profile pictures that the Facebook stand-in's picture query points at
+                // (GAME_FB_PICTURE_URL, set by the host): one plain image for every test identity.
+                if (key.StartsWith("picture/"))
+                {
+                    body = Convert.FromBase64String(Picture);
+                    response.ContentType = "image/png";
+                }
+                response.StatusCode = 200;
                 response.ContentLength64 = body.Length;
                 response.OutputStream.Write(body, 0, body.Length);
             }

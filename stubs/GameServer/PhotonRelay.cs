@@ -47,8 +47,20 @@ namespace GameServerStandIn
         public static int Start(int port)
         {
             Relay relay = new Relay();
-            return relay.Start(port);
+            port = relay.Start(port);
+            lock (relays) relays[port] = relay;
+            return port;
         }
+
+        /// <summary>The relay on that port drops every client, as a restarting Photon server would.</summary>
+        public static void DropAll(int port)
+        {
+            Relay relay;
+            lock (relays) relays.TryGetValue(port, out relay);
+            if (relay != null) relay.DropAll();
+        }
+
+        private static readonly Dictionary<int, Relay> relays = new Dictionary<int, Relay>();
 
         private const short ErrGameIdAlreadyExists = 32766;
         private const short ErrGameDoesNotExist = 32758;
@@ -60,6 +72,7 @@ namespace GameServerStandIn
         {
             private readonly object gate = new object();
             private readonly List<RoomState> rooms = new List<RoomState>();
+            private readonly List<Conn> conns = new List<Conn>();
             private TcpListener listener;
             private int nextConnId;
 
@@ -89,6 +102,7 @@ namespace GameServerStandIn
                     }
                     client.NoDelay = true;
                     Conn conn = new Conn(Interlocked.Increment(ref nextConnId), client);
+                    lock (gate) conns.Add(conn);
                     Thread reader = new Thread(() => ReadLoop(conn));
                     reader.IsBackground = true;
                     reader.Name = "Photon relay connection " + conn.Id;
@@ -125,8 +139,17 @@ namespace GameServerStandIn
                 lock (gate)
                 {
                     Leave(conn);
+                    conns.Remove(conn);
                 }
                 conn.Close();
+            }
+
+            public void DropAll()
+            {
+                lock (gate)
+                {
+                    foreach (Conn conn in conns) conn.Client.Close();
+                }
             }
 
             private void Handle(Conn conn, JsonObject m)

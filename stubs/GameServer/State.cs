@@ -43,6 +43,7 @@ namespace GameServerStandIn
         public string ReceivedFrom = string.Empty;
         public int SeasonId;
         public JsonObject SeasonReward;            // the ended season's reward until it is opened
+        public JsonObject Reward;                  // coins credited from outside the game (offer wall), shown once
         public bool SeasonRewardSent;
         public List<string> Payments = new List<string>();
     }
@@ -74,6 +75,7 @@ namespace GameServerStandIn
         public Dictionary<string, KeyValuePair<int, string>> PendingPayments = new Dictionary<string, KeyValuePair<int, string>>();
         public int NextPlayer = 1, NextClub = 1, NextMessage = 1, NextReplay = 1, NextPayment = 1;
         public DateTime Started = DateTime.UtcNow;
+        public JsonObject Message;                 // the message of the day the operators posted (PostMessage)
         public double ClockOffset;   // seconds of game time the hosts ran ahead of real time (Dispatcher.Advance)
     }
 }

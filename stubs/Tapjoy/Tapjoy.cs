@@ -1,6 +1,9 @@
 // Stand-in for the Tapjoy SDK (TapjoyUnity), an ad and offer-wall service: not rebuilt.
 // Connect succeeds at once; placement requests succeed with content ready; showing a placement
-// raises OnContentShow then OnContentDismiss, as a watched video or a closed offer wall would.
+// raises OnContentShow then OnContentDismiss, as a watched video or a closed offer wall would. An offer
+// wall (a placement named "offerwall...") covers the game, which pauses; the player completes one offer, for
+// which Tapjoy's server credits the game's server through its currency callback (setting GAME_TAPJOY_CALLBACK,
+// a URL: GET ?snuid=<user id>&currency=N); then the game resumes.
 using System;
 
 namespace TapjoyUnity
@@ -21,8 +24,11 @@ namespace TapjoyUnity
             return true;
         }
 
+        internal static string UserId;
+
         public static void SetUserID(string userId)
         {
+            UserId = userId;
             UnityEngine.Debug.Log("Tapjoy: user " + userId);
         }
 
@@ -78,8 +84,27 @@ namespace TapjoyUnity
             ready = false;
             if (OnContentShow != null)
                 OnContentShow(this);
+            if (name.StartsWith("offerwall"))
+                CompleteOffer();
             if (OnContentDismiss != null)
                 OnContentDismiss(this);
+        }
+
+        /// <summary>Coins of the one offer the player completes on the offer wall.</summary>
+        const int OfferCurrency = 20;
+
+        static readonly System.Net.Http.HttpClient client = new System.Net.Http.HttpClient();
+
+        void CompleteOffer()
+        {
+            UnityEngine.StandInEngine.SetPaused(true);
+            string callback = Environment.GetEnvironmentVariable("GAME_TAPJOY_CALLBACK");
+            if (!string.IsNullOrEmpty(callback) && Tapjoy.UserId != null)
+            {
+                try { client.GetStringAsync(callback + "?snuid=" + Uri.EscapeDataString(Tapjoy.UserId) + "&currency=" + OfferCurrency).Wait(); }
+                catch (Exception e) { UnityEngine.Debug.Log("Tapjoy: currency callback failed: " + e.Message); }
+            }
+            UnityEngine.StandInEngine.SetPaused(false);
         }
     }
 

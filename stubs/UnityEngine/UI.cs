@@ -107,12 +107,14 @@ namespace UnityEngine.EventSystems
             selected = SelectableUnder(point);
         }
 
-        /// <summary>A release over the Button that the press selected clicks it.</summary>
+        /// <summary>A release over the Button that the press selected clicks it; as in Unity, an exception thrown by
+        /// a listener is logged and the frame goes on.</summary>
         internal static void ClickUnderPointer(Vector2 point)
         {
             GameObject released = SelectableUnder(point);
             Button button = released != null && released == selected ? released.GetComponent<Button>() : null;
-            if (button != null) button.onClick.Invoke();
+            try { if (button != null) button.onClick.Invoke(); }
+            catch (Exception e) { StandInEngine.LogException(e); }
         }
 
         static GameObject SelectableUnder(Vector2 point)

@@ -69,7 +69,8 @@ namespace UnityEngine
 
         public Texture2D texture
         {
-            get { return image ?? (image = new Texture2D(128, 128) { name = "www" }); }
+            // As Unity: a failed download gives its 8x8 error texture.
+            get { return image ?? (image = failure != null ? new Texture2D(8, 8) { name = "www error" } : new Texture2D(128, 128) { name = "www" }); }
         }
 
         public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
