@@ -48,10 +48,15 @@ public class ClubTests
             "call ClanCreateManager.CreateClanButton", "show UIOverlayPRINOTRA.message.text", "show User.cash");
         Assert.Contains("UIOverlayPRINOTRA.message.text = Name should at least contain 3 characters", output);
         Assert.Contains("User.cash = 1000", output);
-        output = Create(alice, true) + HostRun.Send(alice, "show User.cash", "show ClubConnectionManager.clanData.name", "show ChatManager.chatSection.activeSelf");
+        HostRun.Send(alice, "type ClanCreateManager.clanDescInput Friends only", "call ClanCreateManager.IncreaseStars");
+        output = Create(alice, true) + HostRun.Send(alice, "show User.cash", "show ClubConnectionManager.clanData.name", "show ChatManager.chatSection.activeSelf",
+            "call ChatManager.OpenClubInfoButton", "wait 1", "show ClanInfoPopUp.clubDescription.text", "show ClanInfoPopUp.neededStars.text", "show ClanInfoPopUp.clubType.text");
         Assert.Contains("User.cash = 500", output);
         Assert.Contains("clanData.name = Alpha Club", output);
         Assert.Contains("chatSection.activeSelf = True", output);
+        Assert.Contains("clubDescription.text = Friends only", output);
+        Assert.Contains("neededStars.text = 100", output);
+        Assert.Contains("clubType.text = Open", output);
         Quit(alice);
         server.Stop();
     }

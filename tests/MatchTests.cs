@@ -58,7 +58,7 @@ public class MatchTests
         string[] cards = { "drag CardSlot1 UserCell", "drag CardSlot2 UserCell", "drag CardSlot3 UserCell" };
         string[] magics = { "drag MagicSlot1 RivalToken1", "drag MagicSlot1 UserToken1", "drag MagicSlot2 RivalToken1", "drag MagicSlot2 UserToken1" };
         string[] keeper = Enumerable.Range(1, 4).Select(u => "drag UserToken" + u + " RivalKeeper").ToArray();
-        string[] tokens = Enumerable.Range(1, 9).Select(i => "drag UserToken" + (1 + i / 3) + " RivalToken" + (1 + i % 3)).ToArray();
+        string[] tokens = Enumerable.Range(0, 9).Select(i => "drag UserToken" + (1 + i / 3) + " RivalToken" + (1 + i % 3)).ToArray();
         string[] needed = { " 1,1,", " 1,8,", " 1,5,", " 1,7,", " -1,1,", " -1,6" };   // sender 1 = user, -1 = rival
         GameServer server = HostRun.NewServer();
         System.Diagnostics.Process host = HomeHubTests.Player(server, "d1").Open();

@@ -6,6 +6,7 @@
 //   hand          CardSlot1..3 (300..600, 70), MagicSlot1..2 (800, 950, 70)
 //   board         UserKeeper (640, 200), UserCell (640, 320), RivalCell (640, 480), RivalKeeper (640, 620);
 //                 tokens are named UserToken1.. / RivalToken1.. by their place in the cell, hand cards Card<id>
+//                 (a card can be dragged by its name or by its slot's)
 //   mulligan      MulliganCard1..3 (400..880, 1100), MulliganMagic1..2 (520, 760, 900), ContinueButton
 //   buttons       EndTurnButton, OptionsButton, SurrenderButton, MuteButton, ChatButton, ChatOption0..10,
 //                 HomeButton (final screen), each at its own place
@@ -72,7 +73,7 @@ public static class GameScene
         RemotePlayer rival = B.Child<RemotePlayer>(managers, "RemotePlayer");
         m.Game = B.Obj("GameManager").AddComponent<TGame>();
         m.Bot = B.Child<TBot>(managers, "BotAI", b => b.timeBetweenPlays = 1f);
-        m.Hand = Hand<THand>(managers, m.Canvas, m.Game, user);
+        m.Hand = Hand<THand>(managers, m.Canvas, m.Game);
         user.hand = m.Hand;
         user.cardPrefab = rival.cardPrefab = m.Hand.cardPrefab;
         m.Board = Board<TBoard>(m.Canvas, m.Game, user, rival);
@@ -115,16 +116,16 @@ public static class GameScene
         return m;
     }
 
-    static T Animated<T>(GameObject parent, string name, System.Action<T> set = null) where T : Component
+    static T Animated<T>(GameObject parent, string name) where T : Component
     {
         GameObject go = B.Obj(name, parent);
         go.AddComponent<Animator>();
-        return B.Add(go, set);
+        return B.Add<T>(go);
     }
 
     // ------------------------------------------------------------------ hand and board
 
-    static THand Hand<THand>(GameObject managers, GameObject canvas, GameManager gm, UserPlayer user) where THand : HandManager
+    static THand Hand<THand>(GameObject managers, GameObject canvas, GameManager gm) where THand : HandManager
     {
         GameObject hand = B.Obj("HandManager", managers);
         GameObject slots = B.Obj("Hand", canvas);
@@ -382,8 +383,8 @@ public static class GameScene
 
 /// <summary>
 /// Host only: names the objects the pointer commands address. A token on the board is named after its
-/// side and place in its cell, from the left ("UserToken1", "RivalToken2"; "...TokenOut" once it has left
-/// the cell); a card in a hand slot after its card id ("Card6", "Card102").
+/// side and its place in its cell's list ("UserToken1", "RivalToken2"; "...TokenOut" once it has left the
+/// cell); a card in a hand slot after its card id ("Card6", "Card102").
 /// </summary>
 class HostName : MonoBehaviour
 {

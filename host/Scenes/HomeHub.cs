@@ -79,7 +79,13 @@ static partial class HomeScene
     static void HubPanel(GameObject panel, HomeManager m)
     {
         GameObject news = B.Obj("NewsButton", panel);
-        B.Add<NewsButtonManager>(news, n => n.buttonHolder = B.Button(news, "OpenNewsButton", n.OpenNews).gameObject);
+        B.Add<NewsButtonManager>(news, n =>
+        {
+            n.buttonHolder = B.Button(news, "OpenNewsButton", n.OpenNews).gameObject;
+            // The unread badge sits on the button.
+            n.badgeHolder = B.Obj("Badge", n.buttonHolder);
+            n.number = B.Text(n.badgeHolder, "Number");
+        });
         m.freeCoinsButton = B.Button(panel, "FreeCoinsButton", m.OpenOfferWall).gameObject;
         m.playServicesLoginBtn = B.Button(panel, "PlayGamesButton", m.LoadPlayServices).gameObject;
         m.leaderBoardBtn = B.Button(panel, "LeaderboardButton", m.LoadLeaderBoard).gameObject;

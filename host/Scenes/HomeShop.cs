@@ -19,8 +19,7 @@ static partial class HomeScene
         {
             m.colors = new Color[4];
             // MoveToCash scrolls the ScrollRect that holds the content.
-            GameObject scroll = B.Obj("ShopScroll", panel);
-            scroll.transform.localPosition = new Vector3(1000f, 0f, 0f);
+            GameObject scroll = At(B.Obj("ShopScroll", panel), 1000f, 0f);
             scroll.AddComponent<ScrollRect>();
             m.scrollContent = B.Obj("Content", scroll);
             int cards = ShopManager.players.Count;
@@ -59,12 +58,10 @@ static partial class HomeScene
     /// </summary>
     static GameObject Grid(GameObject parent, string name, int row, int tiles, System.Func<ShopItem, UnityAction> open)
     {
-        GameObject grid = B.Obj(name + "Grid", parent);
-        grid.transform.localPosition = new Vector3(0f, -150f * row, 0f);
+        GameObject grid = At(B.Obj(name + "Grid", parent), 0f, -150f * row);
         for (int i = 0; i < tiles; i++)
         {
-            GameObject tile = B.Obj(name + "Tile" + i, grid);
-            tile.transform.localPosition = new Vector3(150f * i, 0f, 0f);
+            GameObject tile = At(B.Obj(name + "Tile" + i, grid), 150f * i, 0f);
             tile.AddComponent<Image>();
             ShopItem item = tile.AddComponent<ShopItem>();
             UnityAction click = open(item);
@@ -125,14 +122,14 @@ static partial class HomeScene
     }
 
     /// <summary>
-    /// The card info popup's buttons: its level progression (PopUpPlayerShop.ShowPlayerInfo asks getCardInfo,
-    /// whose answer fills the carousel found in the scene: the lineup popup's LevelCarousel) and close.
+    /// The card info popup's buttons and its level progression: PopUpPlayerShop.ShowPlayerInfo asks getCardInfo,
+    /// whose answer fills the active ProgressionCarousel (a LevelCarousel, as in the lineup's card popup).
     /// </summary>
     static void CardProgression(GameObject infoPopUp)
     {
         PopUpPlayerShop info = infoPopUp.GetComponent<PopUpPlayerShop>();
-        B.Button(infoPopUp, "LevelsButton", info.ShowPlayerInfo).transform.localPosition = new Vector3(-150f, -300f, 0f);
-        B.Button(infoPopUp, "CloseInfoButton", info.CloseThis).transform.localPosition = new Vector3(150f, -300f, 0f);
+        At(B.Button(infoPopUp, "LevelsButton", info.ShowPlayerInfo), -150f, -300f);
+        At(B.Button(infoPopUp, "CloseInfoButton", info.CloseThis), 150f, -300f);
         LevelCarousel(infoPopUp);
     }
 }

@@ -117,8 +117,9 @@ namespace GameServerStandIn
             n["level"] = level;
             n["name"] = c.Name;
             n["desc"] = c.Desc;
+            // A card without a skill still gets a skills object (its target only): the client builds a Skill with no effects.
             JsonObject skills = l.Skills ?? c.Skills;
-            if (skills != null) n["skills"] = skills.DeepClone();
+            n["skills"] = skills != null ? skills.DeepClone() : new JsonObject { ["target"] = 0 };
             return n;
         }
 
