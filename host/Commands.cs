@@ -6,6 +6,7 @@
 //   type Type.field text         type text into that TMP_InputField / InputField of the active object
 //   type NAME text               type text into the TMP_InputField of the object of that name
 //   press NAME                   pointer down and up on the object of that name
+//   hold NAME S                  pointer down on the object of that name, held S seconds, then up
 //   drag NAME NAME               pointer down on the first, moved over frames, released on the second
 //   show Type.member[.member]    print a value (static, or of the active object of that type)
 //   scene                        the active scene and its root objects
@@ -57,6 +58,7 @@ public class Commands
             case "call": Call(words[1], words.Skip(2).ToArray()); break;
             case "type": Type(words[1], Rest(line, 2)); break;
             case "press": Press(words[1]); break;
+            case "hold": Hold(words[1], Number(words[2])); break;
             case "drag": Drag(words[1], words[2]); break;
             case "show": Console.WriteLine(words[1] + " = " + Format(Show(words[1]))); break;
             case "scene": Scene(); break;
@@ -133,6 +135,15 @@ public class Commands
         Vector3 at = Position(name);
         StandInEngine.SetPointer(at, true, true, false);
         StandInEngine.Frame();
+        StandInEngine.SetPointer(at, false, false, true);
+        StandInEngine.Frame();
+    }
+
+    void Hold(string name, float seconds)
+    {
+        Vector3 at = Position(name);
+        StandInEngine.SetPointer(at, true, true, false);
+        StandInEngine.Run(seconds);
         StandInEngine.SetPointer(at, false, false, true);
         StandInEngine.Frame();
     }
