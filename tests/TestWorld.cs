@@ -16,4 +16,11 @@ static class TestWorld
         if (Directory.Exists(dir)) Directory.Delete(dir, true);
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
     }
+
+    /// <summary>Runs frames until done (a server answer arrives on its own thread), for at most 5 s.</summary>
+    public static void Until(Func<bool> done)
+    {
+        for (var clock = System.Diagnostics.Stopwatch.StartNew(); !done() && clock.ElapsedMilliseconds < 5000; System.Threading.Thread.Sleep(2))
+            StandInEngine.Frame();
+    }
 }
