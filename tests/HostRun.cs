@@ -46,6 +46,7 @@ public sealed class HostRun
             UseShellExecute = false,
             WorkingDirectory = DataDir
         };
+        start.Environment["GAME_RANDOM_SEED"] = "1";
         foreach (string arg in new[] { typeof(Host).Assembly.Location, "--server", serverUrl, "--device", Device, "--data", DataDir })
             start.ArgumentList.Add(arg);
         foreach (string arg in more) start.ArgumentList.Add(arg);
