@@ -5,6 +5,7 @@ using GameServerStandIn;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
+using static HostRun;
 
 /// <summary>
 /// Jobs D1-D6 (boxes in the Home section) through the host and the server stand-in, and the box rules.
@@ -12,33 +13,6 @@ using Xunit;
 /// </summary>
 public class BoxesTests
 {
-    const string Win = "Matches/storeMatchResult result=1&userScore=1&rivalScore=0&rivalID=-1";
-    static readonly HttpClient http = new HttpClient();
-
-    /// <summary>A registered device that skips the tutorial, after these server ops ("service/op form").</summary>
-    static HostRun Player(GameServer server, string device, params string[] ops)
-    {
-        Op(server, device, "Users/register alta_usuario=1&tipo_login=1&idioma=en");
-        foreach (string op in ops) Op(server, device, op);
-        HostRun run = new HostRun(server, device);
-        run.SetPref("tutorial_started", 1);
-        return run;
-    }
-
-    static void Op(GameServer server, string device, string op)
-    {
-        string[] parts = op.Split(' ');
-        var form = new StringContent("deviceuid=" + device + "&" + parts[1], Encoding.UTF8, "application/x-www-form-urlencoded");
-        http.PostAsync(server.Url + "services/" + parts[0], form).Result.EnsureSuccessStatusCode();
-    }
-
-    static int Index(string output, string line)
-    {
-        int i = output.IndexOf(line);
-        Assert.True(i >= 0, "missing: " + line + "\n" + output);
-        return i;
-    }
-
     [Fact]
     public void UnlockingAWonBoxRunsItsCountdownThenItIsReadyToOpen()
     {

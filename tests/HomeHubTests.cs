@@ -4,6 +4,7 @@ using GameServerStandIn;
 using TMPro;
 using UnityEngine;
 using Xunit;
+using static HostRun;
 
 /// <summary>
 /// Jobs B1-B10 (the Home hub) through the host and the server stand-in, and the club section's division rule.
@@ -11,34 +12,6 @@ using Xunit;
 /// </summary>
 public class HomeHubTests
 {
-    const string Win = "Matches/storeMatchResult result=1&userScore=1&rivalScore=0&rivalID=-1";
-    static readonly HttpClient http = new HttpClient();
-
-    /// <summary>A registered device past the tutorial, after these server ops ("service/op form").</summary>
-    internal static HostRun Player(GameServer server, string device, params string[] ops)
-    {
-        Op(server, device, "Users/register alta_usuario=1&tipo_login=1&idioma=en");
-        foreach (string op in ops) Op(server, device, op);
-        HostRun run = new HostRun(server, device);
-        run.SetPref("tutorial_started", 1);
-        return run;
-    }
-
-    /// <summary>An op as the device sends it without a ticket; returns the answer.</summary>
-    internal static string Op(GameServer server, string device, string op)
-    {
-        string[] parts = op.Split(' ');
-        var form = new StringContent("deviceuid=" + device + "&" + parts[1], Encoding.UTF8, "application/x-www-form-urlencoded");
-        return http.PostAsync(server.Url + "services/" + parts[0], form).Result.Content.ReadAsStringAsync().Result;
-    }
-
-    internal static int Index(string output, string line)
-    {
-        int i = output.IndexOf(line);
-        Assert.True(i >= 0, "missing: " + line + "\n" + output);
-        return i;
-    }
-
     [Fact]
     public void TheFooterAndSwipesMoveBetweenSectionsAndEscapeGoesHomeThenAsksToQuit()
     {

@@ -1,7 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net.Http;
+using System.Text;
 using GameServerStandIn;
+using Xunit;
 
 /// <summary>
 /// Runs the program as a player does: the host (dotnet host) as a child process with the player's commands,
@@ -24,6 +27,37 @@ public sealed class HostRun
 
     /// <summary>A server with a fresh state.</summary>
     public static GameServer NewServer() { return GameServer.Start(0); }
+
+    /// <summary>What the game sends after a match won against the bot.</summary>
+    public const string Win = "Matches/storeMatchResult result=1&userScore=1&rivalScore=0&rivalID=-1";
+
+    static readonly HttpClient http = new HttpClient();
+
+    /// <summary>A registered device past the tutorial, after these server ops ("service/op form").</summary>
+    public static HostRun Player(GameServer server, string device, params string[] ops)
+    {
+        Op(server, device, "Users/register alta_usuario=1&tipo_login=1&idioma=en");
+        foreach (string op in ops) Op(server, device, op);
+        HostRun run = new HostRun(server, device);
+        run.SetPref("tutorial_started", 1);
+        return run;
+    }
+
+    /// <summary>An op as the device sends it without a ticket; returns the answer.</summary>
+    public static string Op(GameServer server, string device, string op)
+    {
+        string[] parts = op.Split(' ');
+        var form = new StringContent("deviceuid=" + device + "&" + parts[1], Encoding.UTF8, "application/x-www-form-urlencoded");
+        return http.PostAsync(server.Url + "services/" + parts[0], form).Result.Content.ReadAsStringAsync().Result;
+    }
+
+    /// <summary>Where the line stands in the output; fails when it is missing.</summary>
+    public static int Index(string output, string line)
+    {
+        int i = output.IndexOf(line);
+        Assert.True(i >= 0, "missing: " + line + "\n" + output);
+        return i;
+    }
 
     /// <summary>Starts the host with these commands (one a line) and leaves it running.</summary>
     public Process Start(params string[] commands)

@@ -9,6 +9,7 @@ using GameServerStandIn;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
+using static HostRun;
 
 /// <summary>
 /// Jobs F1-F5 (the Lineup section of Home) through the host and the server stand-in, and the lineup rules:
@@ -35,13 +36,6 @@ public class LineupTests
         run.SetPref("tutorial_started", 1);
         if (lineupTutorialDone) run.SetPref("lineup_tutorial_done", 1);
         return run;
-    }
-
-    static int Index(string output, string line)
-    {
-        int i = output.IndexOf(line);
-        Assert.True(i >= 0, "missing: " + line + "\n" + output);
-        return i;
     }
 
     static void InOrder(string output, params string[] lines)

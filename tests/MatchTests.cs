@@ -18,8 +18,7 @@ public class MatchTests
     /// <summary>A player in division 8: the server has stored two won matches (the op the game sends after a win).</summary>
     static HostRun PlayerInDivision8(GameServer server)
     {
-        const string win = "Matches/storeMatchResult result=1&userScore=1&rivalScore=0&rivalID=-1";
-        return HomeHubTests.Player(server, "d8", win, win);
+        return HostRun.Player(server, "d8", HostRun.Win, HostRun.Win);
     }
 
     static string Run(HostRun player, params string[][] script)
@@ -36,7 +35,7 @@ public class MatchTests
     public void PlayStartsABotMatchWhoseMulliganSwapsTheMarkedCard()
     {
         GameServer server = HostRun.NewServer();
-        string output = HomeHubTests.Player(server, "d1").Run("wait 3", "call HomeManager.PlayButton", "wait 3", "scene", "wait 11",
+        string output = HostRun.Player(server, "d1").Run("wait 3", "call HomeManager.PlayButton", "wait 3", "scene", "wait 11",
             "show RivalChat.userName.text", "show MulliganManager.mulliganContainer.activeSelf", "press MulliganCard1",
             "show MulliganCard.isDiscarded", "call MulliganManager.MulliganEnd", "wait 2", "show MulliganCard.isDiscarded", "wait 4",
             "show GameManager.isBotGame", "show GameManager.gameStarted", "show HandManager.cards", "show HandManager.magicCards");
@@ -61,7 +60,7 @@ public class MatchTests
         string[] tokens = Enumerable.Range(0, 9).Select(i => "drag UserToken" + (1 + i / 3) + " RivalToken" + (1 + i % 3)).ToArray();
         string[] needed = { " 1,1,", " 1,8,", " 1,5,", " 1,7,", " -1,1,", " -1,6" };   // sender 1 = user, -1 = rival
         GameServer server = HostRun.NewServer();
-        System.Diagnostics.Process host = HomeHubTests.Player(server, "d1").Open();
+        System.Diagnostics.Process host = HostRun.Player(server, "d1").Open();
         string output = HostRun.Send(host, Play), events = "";
         // Waits for the user's turn (not in a mulligan), then plays it.
         void Turn(params string[][] moves)
@@ -96,7 +95,7 @@ public class MatchTests
     {
         string[] endTurns = Enumerable.Repeat(new[] { "press EndTurnButton", "wait 15" }, 20).SelectMany(s => s).ToArray();
         GameServer server = HostRun.NewServer();
-        HostRun player = HomeHubTests.Player(server, "d1");
+        HostRun player = HostRun.Player(server, "d1");
         string output = Run(player, Play, endTurns, new[] { "show GameManager.isSecondHalfStarted",
             "show GameManager.gameEnded", "show Player.score", "show RemotePlayer.score", "show FinalScreenManager.scoreText.text",
             "show FinalScreenManager.infoText.text", "call EndAnimButtonController.goHome", "wait 3", "scene", "show User.stars",
@@ -149,7 +148,7 @@ public class MatchTests
     public void TheMatchLogIsKeptForTheReplay()
     {
         GameServer server = HostRun.NewServer();
-        HostRun player = HomeHubTests.Player(server, "d1");
+        HostRun player = HostRun.Player(server, "d1");
         Run(player, Play, new[] { "drag CardSlot1 UserCell", "drag CardSlot2 UserCell", "call GameOptions.Surrender", "wait 3" });
         server.Stop();
         JsonNode log = JsonNode.Parse(player.Pref("dataRawReplay"));

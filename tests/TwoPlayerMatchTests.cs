@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using GameServerStandIn;
 using Xunit;
+using static HostRun;
 
 /// <summary>
 /// Issue 19: matches between two players (jobs C1 and G9), two hosts (alice, bob) against one server and its Photon
@@ -10,12 +11,10 @@ using Xunit;
 /// </summary>
 public class TwoPlayerMatchTests
 {
-    const string Win = "Matches/storeMatchResult result=1&userScore=1&rivalScore=0&rivalID=-1";
-
     /// <summary>A named player at Home after these server ops, left running for Send.</summary>
     static Process Player(GameServer server, string name, params string[] ops)
     {
-        Process host = HomeHubTests.Player(server, name.ToLower(), ops.Prepend("Users/setName name=" + name).ToArray()).Open();
+        Process host = HostRun.Player(server, name.ToLower(), ops.Prepend("Users/setName name=" + name).ToArray()).Open();
         HostRun.Send(host, "wait 5");
         return host;
     }
