@@ -101,6 +101,7 @@ public class HandManager : MonoBehaviour
     private void OnEndTurn(Player p, int t){
 	    if(lastCardSelected != null){
 				lastCardSelected.UnselectCard(true);
+				lastCardSelected = null;
 				isDraggingCard = false;
 		}
 	}
