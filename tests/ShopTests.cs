@@ -99,9 +99,12 @@ public class ShopTests
         GameObject go = new GameObject("Store");
         ShopServices shop = go.AddComponent<ShopServices>();
         IAPManager iap = go.AddComponent<IAPManager>();
+        go.AddComponent<Tellevik>().Init(true);   // as LoadingManager starts it
+        var output = new System.IO.StringWriter();
+        System.IO.TextWriter console = System.Console.Out;
         JSONNode account = null;
         shop.GetService("Users", "register", new WWWForm(), r => account = r);
-        StandInEngine.Run(1);
+        TestWorld.Until(() => account != null);
         Services.userTicket = account["Users"]["ticket"];
         IAPManager.offerProduct = null;
         iap.SetProducts(account["purchases"], account["usuario"]["shop"]["offer"]["payment"]);
@@ -109,9 +112,14 @@ public class ShopTests
         iap.InitializePurchasing();              // the store is static in IAPManager: bind it to this instance
 
         StandInStore.PayNextPurchaseForTest();
+        System.Console.SetOut(output);
         shop.InsertTemporalPayment("com.example.topstars.coins80");
-        StandInEngine.Run(1);
+        TestWorld.Until(() => User.coins == 100 + 80);
+        System.Console.SetOut(console);
         server.Stop();
+
+        Assert.Contains("Track purchase", output.ToString());   // the receipt's token reached the tracking
+        Assert.DoesNotContain("Error tellevik", output.ToString());
 
         Assert.Equal(100 + 80, User.coins);
         Assert.Equal("com.example.topstars.coins80", IAPManager.lastProductBought.purchasedProduct.definition.id);

@@ -1,7 +1,7 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing), a billing service: not rebuilt.
 // Initialising hands the listener a store holding the products asked for. Every purchase answers
-// unpaid (OnPurchaseFailed). Only a test's own call, StandInStore.PayNextPurchaseForTest(), makes the
-// next purchase succeed; no start, setting or host command can.
+// unpaid (OnPurchaseFailed). Only a test's own call, StandInStore.PayNextPurchaseForTest() (internal, seen by
+// the tests' assembly alone), makes the next purchase succeed; no start, setting or host command can.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -113,7 +113,7 @@ namespace UnityEngine.Purchasing
         internal StandInStore(IStoreListener listener) { this.listener = listener; }
 
         /// <summary>For tests only: the next purchase is reported as paid.</summary>
-        public static void PayNextPurchaseForTest() { payNext = true; }
+        internal static void PayNextPurchaseForTest() { payNext = true; }
 
         public ProductCollection products { get { return collection; } }
 
@@ -128,7 +128,10 @@ namespace UnityEngine.Purchasing
             payNext = false;
             transactions++;
             product.transactionID = "test-transaction-" + transactions;
-            product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"test\"}";
+            // As a store's receipt: Payload holds the purchase's JSON as text, and its "json" the purchase data as text.
+            string data = System.Text.Json.JsonSerializer.Serialize("{\"purchaseToken\":\"test-token-" + transactions + "\"}");
+            string payload = System.Text.Json.JsonSerializer.Serialize("{\"json\":" + data + "}");
+            product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":" + payload + "}";
             listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
         }
 
