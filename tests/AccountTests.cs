@@ -2,7 +2,7 @@ using GameServerStandIn;
 using Xunit;
 
 /// <summary>
-/// Jobs A3-A8 (name, Facebook link and recovery, logout, language, sound) through the host's Register and
+/// The account (name, Facebook link and recovery, logout, language, sound) through the host's Register and
 /// Home scenes, the Facebook stand-in's default test identity (id 100000000000001, "Tester") and the server.
 /// </summary>
 public class AccountTests

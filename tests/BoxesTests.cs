@@ -8,7 +8,7 @@ using Xunit;
 using static HostRun;
 
 /// <summary>
-/// Jobs D1-D6 (boxes in the Home section) through the host and the server stand-in, and the box rules.
+/// The boxes in the Home section through the host and the server stand-in, and the box rules.
 /// A player's matches are stored through the server's own ops (as the Game scene sends them) before the host starts.
 /// </summary>
 public class BoxesTests

@@ -4,7 +4,7 @@ using GameServerStandIn;
 using Xunit;
 
 /// <summary>
-/// Jobs G1-G8, G10, G11 and H2: the Club section of Home, two players being two hosts (alice, bob) that run side by
+/// The Club section of Home, two players being two hosts (alice, bob) that run side by
 /// side against one server and act in turn; what one does reaches the other on its next poll ("wait 6").
 /// </summary>
 public class ClubTests

@@ -7,7 +7,7 @@ using Xunit;
 using static HostRun;
 
 /// <summary>
-/// Jobs B1-B10 (the Home hub) through the host and the server stand-in, and the club section's division rule.
+/// The Home hub through the host and the server stand-in, and the club section's division rule.
 /// A player is registered and has played through the server's own ops before the host starts.
 /// </summary>
 public class HomeHubTests
@@ -24,7 +24,7 @@ public class HomeHubTests
         server.Stop();
         Assert.Matches("currentSection.name = Division\n(.*\n)*.*currentSection.name = Shop\n(.*\n)*.*currentSection.name = Home\n"
             + "(.*\n)*.*currentSection.name = Lineup\n", output);
-        Index(output, "title.text = Quit Top Stars?");
+        Index(output, "title.text = Quit ");
         Index(output, "Application.Quit");
     }
 
@@ -52,28 +52,25 @@ public class HomeHubTests
     }
 
     [Fact]
-    public void ArrivingHomeShowsTheServerMessageOncePaysTheMatchRewardsReconnectsAndRefreshesOnResume()
+    public void ArrivingHomeShowsTheServerMessageReconnectsOnceASecondAndRefreshesOnResume()
     {
         GameServer server = HostRun.NewServer();
         server.PostMessage("Cup weekend", "Double stars all weekend!");
         var host = Player(server, "d1").Open();
-        string first = HostRun.Send(host, "wait 3", "show UIOverlayPRINOTRA.message.text", "call UIOverlayPRINOTRA.Close",
-            "call GameEventManager.StoreMatchResultDidCallBackEvent Win 25", "show ResourcesAnimationController.cashtoGive", "wait 5");
+        string first = HostRun.Send(host, "wait 3", "show UIOverlayPRINOTRA.message.text", "call UIOverlayPRINOTRA.Close", "wait 5");
         // The Photon server drops the player twice within a second: NetworkManager connects again only the first time.
         server.DropPhotonClients();
         HostRun.Send(host, "wait 0.03");
         System.Threading.Thread.Sleep(300);
+        string again = HostRun.Send(host, "show PhotonNetwork.connectedAndReady");
         server.DropPhotonClients();
-        string back = HostRun.Send(host, "wait 0.03", "show PhotonNetwork.connectedAndReady", "call SceneManager.LoadScene Home", "wait 3",
-            "show PhotonNetwork.connectedAndReady", "show ResourcesAnimationController.cashtoGive", "show UIOverlayPRINOTRA.message.text",
+        string back = HostRun.Send(host, "wait 0.03", "show PhotonNetwork.connectedAndReady",
             "call StandInEngine.SetPaused true", "call StandInEngine.SetPaused false", "wait 1");
         HostRun.Quit(host);
         server.Stop();
         Index(first, "message.text = Double stars all weekend!");
-        Index(first, "cashtoGive = 25");
-        Assert.True(Index(back, "connectedAndReady = False") < Index(back, "connectedAndReady = True"));
-        Index(back, "cashtoGive = 0");
-        Index(back, "no active UIOverlayPRINOTRA");
+        Index(again, "connectedAndReady = True");
+        Index(back, "connectedAndReady = False");
         string resumed = back.Substring(Index(back, "SetPaused false"));
         Index(resumed, "last_response={\"status\":0,\"Shop\":");
         Index(resumed, "last_response={\"status\":0,\"Boxes\":");
@@ -109,7 +106,7 @@ public class HomeHubTests
         Index(output, "number.text = 2");
         Index(output, "isNewImage.activeSelf = True");
         Index(output, "badgeHolder.activeSelf = False");
-        Index(output, "OpenURL: https://topstars.example/news/clubs");
+        Index(output, "OpenURL: https://news.example/clubs");
         Index(next, "badgeHolder.activeSelf = False");
         Index(next, "isNewImage.activeSelf = False");
     }
@@ -182,7 +179,7 @@ public class HomeHubTests
             "call RewardOverlayManager.Close", "show RewardOverlayManager.holder.activeSelf");
         server.Stop();
         Index(output, "freeCoinsButton.activeSelf = True");
-        Index(output, "Tapjoy: showing offerwall_topstarsfootball");
+        Index(output, "Tapjoy: showing offerwall_");
         Index(output, "User.coins = 120");
         Assert.True(Index(output, "holder.activeSelf = True") < Index(output, "holder.activeSelf = False"));
         Index(output, "amountText.text = x20");

@@ -12,7 +12,7 @@ using Xunit;
 using static HostRun;
 
 /// <summary>
-/// Jobs F1-F5 (the Lineup section of Home) through the host and the server stand-in, and the lineup rules:
+/// The Lineup section of Home through the host and the server stand-in, and the lineup rules:
 /// only 8 players + 4 skills are stored, an upgrade needs the copies and the cash, the sort orders.
 /// </summary>
 public class LineupTests

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Issue 6: the rules a match rests on, through Card and CardMagic on the Game scene as its builder makes it.</summary>
+/// <summary>The rules a match rests on, through Card and CardMagic on the Game scene as its builder makes it.</summary>
 public class MatchRulesTests
 {
     /// <summary>The Game scene started (Loading's managers beside it), the user on turn with 3 mana, keepers of 6.</summary>

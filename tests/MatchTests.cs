@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 11: a match against the bot from Home to the result and back (jobs C1-C4, JOBS.md §5) through the host,
+/// A match against the bot from Home to the result and back through the host,
 /// and the rules the match rests on (combat, keeper, taunt, freeze, mana, turns, result).
 /// </summary>
 public class MatchTests

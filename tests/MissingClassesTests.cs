@@ -5,7 +5,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 7: rules that jobs rest on in I18NDictionary, CashGenerator and TurnChange.</summary>
+/// <summary>Rules that jobs rest on in I18NDictionary, CashGenerator and TurnChange.</summary>
 public class MissingClassesTests
 {
     [Fact]

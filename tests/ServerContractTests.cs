@@ -4,7 +4,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 8: the server stand-in's answers as the game's own Services classes take them, on a loopback port.</summary>
+/// <summary>The server stand-in's answers as the game's own Services classes take them, on a loopback port.</summary>
 public class ServerContractTests
 {
     /// <summary>

@@ -7,7 +7,7 @@ using UnityEngine.Purchasing;
 using Xunit;
 
 /// <summary>
-/// Jobs E1-E8: the Shop section of Home as a returning player uses it, against the server stand-in. The shop
+/// The Shop section of Home as a returning player uses it, against the server stand-in. The shop
 /// holds player cards on tiles 0-3 and skill cards on tiles 4-5 (data.json shop_skill_cards); boxes, cash
 /// packs and coin packs in the order of data.json. The billing stand-in answers unpaid.
 /// </summary>

@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Jobs A1 and A2: the program starts, registers a new device, and brings a returning player Home.</summary>
+/// <summary>The program starts, registers a new device, and brings a returning player Home.</summary>
 public class StartTests
 {
     [Fact]

@@ -2,7 +2,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Issue 12: the guided tutorial match, from a new device's first launch to Home (job H1, JOBS.md §6).</summary>
+/// <summary>The guided tutorial match, from a new device's first launch to Home.</summary>
 public class TutorialTests
 {
     [Fact]

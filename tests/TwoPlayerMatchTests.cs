@@ -6,7 +6,7 @@ using Xunit;
 using static HostRun;
 
 /// <summary>
-/// Issue 19: matches between two players (jobs C1 and G9), two hosts (alice, bob) against one server and its Photon
+/// Matches between two players (ranked and a club's friendly match), two hosts (alice, bob) against one server and its Photon
 /// relay, fed their commands in turn: what one sends reaches the other when it runs its next frames.
 /// </summary>
 public class TwoPlayerMatchTests

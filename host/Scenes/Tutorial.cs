@@ -1,4 +1,4 @@
-// Scene "Tutorial": the guided match of a new player (JOBS.md §6). The match objects are the Game scene's
+// Scene "Tutorial": the guided match of a new player. The match objects are the Game scene's
 // (GameScene.BuildMatch) with the Tutorial* subclasses; TutorialSequenceManager plays the sequences under its
 // sequencesHolder in hierarchy order (each one inactive until its turn), with the pointer hand over the board.
 // The overlays (TutorialInfoPopUp, InfoPopUp, CombatPopUp) are the prefabs of Prefabs.cs; their AcceptButton

@@ -100,15 +100,12 @@ namespace GameServerStandIn
                 // "relay" tells a host started with --server where the Photon relay listens; "clock?advance=S"
                 // moves the clock on by the game time such a host ran.
                 if (key == "clock") AdvanceClock(double.Parse(form.S("advance"), System.Globalization.CultureInfo.InvariantCulture));
-                byte[] body = Encoding.UTF8.GetBytes(key == "relay" ? relay : key == "clock" ? string.Empty : dispatcher.Handle(key, form));
-                response.ContentType = "application/json; charset=utf-8";
                 // "picture/<id>": the profile pictures that the Facebook stand-in's picture query points at
                 // (GAME_FB_PICTURE_URL, set by the host): one plain image for every test identity.
-                if (key.StartsWith("picture/"))
-                {
-                    body = Convert.FromBase64String(Picture);
-                    response.ContentType = "image/png";
-                }
+                bool picture = key.StartsWith("picture/");
+                byte[] body = picture ? Convert.FromBase64String(Picture)
+                    : Encoding.UTF8.GetBytes(key == "relay" ? relay : key == "clock" ? string.Empty : dispatcher.Handle(key, form));
+                response.ContentType = picture ? "image/png" : "application/json; charset=utf-8";
                 response.StatusCode = 200;
                 response.ContentLength64 = body.Length;
                 response.OutputStream.Write(body, 0, body.Length);

@@ -1,5 +1,6 @@
 // Stands in for the game's server: its in-memory state (players by device and ticket, clubs,
-// replays, pending payments). Nothing is written to disk.
+// replays, pending payments). Given a --state file, the Dispatcher writes it there after every request and
+// reads it back at the next start.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
