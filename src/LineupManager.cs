@@ -590,16 +590,16 @@ public class LineUpManager : MonoBehaviour {
     /// the new ones are created and sorted.
     /// </summary>
     public void RefreshLineup () {
-        foreach (LineupCard card in lineupGrid.GetComponentsInChildren<LineupCard>()) {
+        foreach (LineupCard card in lineupGrid.GetComponentsInChildren<LineupCard>(true)) {
             Destroy (card.gameObject);
         }
-        foreach (LineupCard card in unlockedGrid.GetComponentsInChildren<LineupCard>()) {
+        foreach (LineupCard card in unlockedGrid.GetComponentsInChildren<LineupCard>(true)) {
             Destroy (card.gameObject);
         }
-        foreach (LineupCard card in lineupMagicGrid.GetComponentsInChildren<LineupCard>()) {
+        foreach (LineupCard card in lineupMagicGrid.GetComponentsInChildren<LineupCard>(true)) {
             Destroy (card.gameObject);
         }
-        foreach (LockedCards card in lockedGrid.GetComponentsInChildren<LockedCards>()) {
+        foreach (LockedCards card in lockedGrid.GetComponentsInChildren<LockedCards>(true)) {
             Destroy (card.gameObject);
         }
 

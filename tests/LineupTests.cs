@@ -87,6 +87,22 @@ public class LineupTests
     }
 
     [Fact]
+    public void CardsReceivedWhileAnotherSectionIsShownStandOnceInTheLineupGrids()
+    {
+        HostRun player = Player(p => { }, out GameServer server);
+        string output = player.Run("wait 5", "press LineupButton", "press HomeButton", "call FreeBoxController.OpenBox", "wait 3",
+            "press LineupButton", "show LineUpManager.lineupGrid.transform.childCount", "show LineUpManager.lineupMagicGrid.transform.childCount",
+            "show LineUpManager.unlockedGrid.transform.childCount", "show LineUpManager.lockedGrid.transform.childCount");
+        server.Stop();
+        Index(output, "lineupGrid.transform.childCount = 8\n");
+        Index(output, "lineupMagicGrid.transform.childCount = 4\n");
+        int others = 0;   // the 28 cards of the catalogue less the 12 lined up
+        foreach (string grid in new[] { "Manager.unlockedGrid", "Manager.lockedGrid" })
+            others += int.Parse(System.Text.RegularExpressions.Regex.Match(output, grid + "\\.transform\\.childCount = (\\d+)").Groups[1].Value);
+        Assert.Equal(28 - 12, others);
+    }
+
+    [Fact]
     public void CardInfoShowsTheNextLevelAndTheCarouselMovesThroughTheLevels()
     {
         HostRun player = Player(p => { }, out GameServer server);
