@@ -135,7 +135,7 @@ public class ClubTests
             "call SectionManager.LoadSection Club");
         HostRun.Send(bob, "call ChatManager.openAskCardsPopup", "wait 1", "call ChatCard[" + card + "].wantButtonEvent", "wait 1");
         string output = HostRun.Send(alice, "wait 6", "show ChatCardScript.donateButton.interactable", "show User.cash", "show User.experience",
-            "call ChatCardScript.DonateCard", "wait 1", "show User.cash", "show User.experience", "show ChatCardScript.levelBarValue.text");
+            "call ChatCardScript.DonateCard", "wait 3", "show User.cash", "show User.experience", "show ChatCardScript.levelBarValue.text");
         Assert.Contains("donateButton.interactable = True", output);
         int cash = int.Parse(output.Split("User.cash = ")[1].Split('\n')[0]);
         Assert.Contains("User.cash = " + (cash + (card == 3 ? 20 : 5)), output);   // donate_cash of a common (rare) card

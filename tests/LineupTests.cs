@@ -58,8 +58,8 @@ public class LineupTests
         string next = player.Run("wait 5", "show CollectionManager.lineupCards.Keys", "show CollectionManager.lineupMagicCards.Keys",
             "press LineupButton", "show LineUpManager.unlockedGrid.transform.childCount");
         server.Stop();
-        Index(first, "lineupCards.Keys = [1, 2, 3, 4, 5, 6, 9, 8]");   // the card of most mana (7) is on top of its grid
-        Index(next, "lineupCards.Keys = [1, 2, 3, 4, 5, 6, 8, 9]");
+        Index(first, "lineupCards.Keys = [9, 2, 3, 4, 5, 6, 7, 8]");   // the first card of its grid
+        Index(next, "lineupCards.Keys = [2, 3, 4, 5, 6, 7, 8, 9]");
         Index(next, "lineupMagicCards.Keys = [101, 102, 103, 104]");
         Index(next, "unlockedGrid.transform.childCount = 1");
         Assert.DoesNotContain("\nException:", first + next);
@@ -113,7 +113,7 @@ public class LineupTests
             "press CarouselCloseButton", "show ProgressionCarousel.holder.activeSelf", "press PopUpCloseButton",
             "show LineUpManager.playerInfoPopUp.gameObject.activeSelf");
         server.Stop();
-        InOrder(output, "titlePanel.text = Iron Wall - Level 1", "newNumberText.text = +3", "levelText.text = LEVEL 1",
+        InOrder(output, "titlePanel.text = Hard Tackle - Level 1", "newNumberText.text = +3", "levelText.text = LEVEL 1",
             "leftButton.activeSelf = False", "levelText.text = LEVEL 2", "levelText.text = LEVEL 1", "holder.activeSelf = False",
             "gameObject.activeSelf = False");
         Assert.DoesNotContain("\nException:", output);

@@ -11,6 +11,9 @@ static partial class HomeScene
     // Box slots: BoxController.id matches the server's match_box ids 1..4.
     const int BoxSlots = 4;
 
+    // The sections lie this far apart in their holder, so that no section's content lies under another's.
+    const float SectionWidth = 10000f;
+
     public static void Build()
     {
         Music();   // HomeHub.cs
@@ -21,7 +24,7 @@ static partial class HomeScene
         camera.AddComponent<Camera>();
 
         HeaderMenu header = Header(canvas);
-        GameObject popups = B.Obj("PopUps", canvas);
+        GameObject popups = At(B.Obj("PopUps", canvas), 0f, -10000f);   // apart from the sections' content
         LineupPlayerPopUp lineupPopUp = LineupPopUp(popups);
         GameObject shopCardInfo = ShopCardInfo(popups, "PlayerInfoPopUp");
 
@@ -77,11 +80,14 @@ static partial class HomeScene
         B.Add<BallGenerator>(pool);
     }
 
+    /// <summary>Side by side in the holder, as in the scene: MoveIn puts the holder where this section is on screen.</summary>
     static T Section<T>(GameObject holder, string name, System.Action<GameObject> content) where T : MenuSection
     {
-        GameObject go = B.Obj(name, holder);
+        float x = SectionWidth * holder.transform.childCount;
+        GameObject go = At(B.Obj(name, holder), x, 0f);
         go.AddComponent<Animator>();   // MoveIn/MoveOut/MoveLeft/MoveRight triggers
         T section = go.AddComponent<T>();
+        section.sectionPositionOfHolder = new Vector3(-x, 0f, 0f);
         section.panel = B.Obj("Panel", go);
         content(section.panel);
         return section;
@@ -121,7 +127,16 @@ static partial class HomeScene
         BoxPopUps(popups);   // HomeBoxes.cs
         LineupPopUps(popups);   // the skill info popup and the card level-up overlays (HomeLineup.cs)
         HubPopUps(popups);   // HomeHub.cs
-        B.Add<ReceivedCardsOverlay>(B.Obj("ReceivedCards", popups), o => o.card = ClubCard(o.gameObject));
+        GameObject received = B.Obj("ReceivedCards", popups);
+        B.Add<ReceivedCardsOverlay>(received, o =>
+        {
+            // Init shows them.
+            o.bg = B.Obj("Bg", received, false);
+            o.holder = B.Obj("Holder", received, false);
+            o.cardAmount = B.Child<Text>(o.holder, "CardAmount");
+            o.donators = B.Child<Text>(o.holder, "Donators");
+            o.card = ClubCard(o.holder);
+        });
     }
 
     /// <summary>The card info popup of the shop, the chat and the division cards.</summary>

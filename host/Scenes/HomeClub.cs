@@ -19,15 +19,16 @@ static partial class HomeScene
             // The player types into ChatInput; the send button hands the field to SendText.
             m.InputPanel = B.Obj("InputPanel", m.chatSection, false);
             TMP_InputField input = B.Obj("ChatInput", m.InputPanel).AddComponent<TMP_InputField>();
-            B.Button(m.InputPanel, "SendButton", () => m.SendText(input));
-            m.askCardButton = B.Button(m.chatSection, "AskCardButton", m.openAskCardsPopup).gameObject;
+            At(B.Button(m.InputPanel, "SendButton", () => m.SendText(input)), 300f, -450f);
+            // The chat's buttons in a row along the bottom.
+            m.askCardButton = At(B.Button(m.chatSection, "AskCardButton", m.openAskCardsPopup), -300f, -600f).gameObject;
             m.disabledCardRequestButton = B.Obj("DisabledCardRequestButton", m.askCardButton, false);
             m.cardRequestTimer = B.Text(m.disabledCardRequestButton, "Timer");
             // SetInitialStatus reaches for the share button's inner Button even without a club: it stays out of
             // the chat section, which is hidden then.
-            m.shareReplayButton = B.Button(go, "ShareReplayButton", m.SendReplayMessage).gameObject;
-            m.friendlyMatchButton = B.Button(go, "FriendlyMatchButton", m.SendMatchRequest).gameObject;
-            m.eventButton = B.Button(m.chatSection, "EventButton", m.OpenClubEventButton).gameObject;
+            m.shareReplayButton = At(B.Button(go, "ShareReplayButton", m.SendReplayMessage), -100f, -600f).gameObject;
+            m.friendlyMatchButton = At(B.Button(go, "FriendlyMatchButton", m.SendMatchRequest), 100f, -600f).gameObject;
+            m.eventButton = At(B.Button(m.chatSection, "EventButton", m.OpenClubEventButton), 300f, -600f).gameObject;
             m.eventButtonImage = m.eventButton.GetComponent<Image>();
 
             m.bgPopup = B.Obj("BgPopup", go, false);

@@ -25,13 +25,13 @@ static partial class HomeScene
 
     static HeaderMenu Header(GameObject canvas)
     {
-        GameObject go = B.Obj("Header", canvas);
+        GameObject go = At(B.Obj("Header", canvas), 0f, 900f);   // along the top, its buttons beside its labels
         return B.Add<HeaderMenu>(go, h =>
         {
-            h.homeBackButton = B.Button(go, "HomeBackButton", () => Object.FindObjectOfType<SectionManager>().GoHome()).gameObject;
-            h.facebookButton = B.Button(go, "FacebookConnectButton", h.FacebookConnect).gameObject;
-            B.Button(go, "SettingsButton", h.showSettingsPopUp);
-            h.settingsPopUp = Settings(go);
+            h.homeBackButton = At(B.Button(go, "HomeBackButton", () => Object.FindObjectOfType<SectionManager>().GoHome()), -400f, 0f).gameObject;
+            h.facebookButton = At(B.Button(go, "FacebookConnectButton", h.FacebookConnect), 250f, 0f).gameObject;
+            At(B.Button(go, "SettingsButton", h.showSettingsPopUp), 400f, 0f);
+            h.settingsPopUp = At(Settings(go), 0f, 1500f);
             h.KeeperPopUp = B.Obj("KeeperPopUp", go);
             h.KeeperPopUp.AddComponent<Animator>();
         });
@@ -44,20 +44,21 @@ static partial class HomeScene
         return B.Add<SettingsPopUpManager>(go, s =>
         {
             s.popUpSettings = go;
-            s.facebookButton = B.Button(go, "FacebookLoginButton", s.facebookBtn);
-            s.musicOnButton = B.Button(go, "MusicOnButton", s.MusicOnBtn);
-            s.musicOffButton = B.Button(go, "MusicOffButton", s.MusicOffBtn);
-            s.effectsOnButton = B.Button(go, "EffectsOnButton", s.EffectsOnBtn);
-            s.effectsOffButton = B.Button(go, "EffectsOffButton", s.EffectsOffBtn);
-            B.Button(go, "SupportButton", s.OpenSupport);
-            B.Button(go, "CloseButton", s.CloseBtn);
-            s.languageButton = B.Button(go, "LanguageButton", s.languageBtn);
-            s.selectLanguage = B.Obj("SelectLanguage", go);
+            // Its buttons in a column, the language list beside them.
+            s.facebookButton = At(B.Button(go, "FacebookLoginButton", s.facebookBtn), 0f, 450f);
+            s.musicOnButton = At(B.Button(go, "MusicOnButton", s.MusicOnBtn), -150f, 300f);
+            s.musicOffButton = At(B.Button(go, "MusicOffButton", s.MusicOffBtn), 150f, 300f);
+            s.effectsOnButton = At(B.Button(go, "EffectsOnButton", s.EffectsOnBtn), -150f, 150f);
+            s.effectsOffButton = At(B.Button(go, "EffectsOffButton", s.EffectsOffBtn), 150f, 150f);
+            At(B.Button(go, "SupportButton", s.OpenSupport), 0f, -150f);
+            At(B.Button(go, "CloseButton", s.CloseBtn), 0f, -300f);
+            s.languageButton = At(B.Button(go, "LanguageButton", s.languageBtn), 0f, -450f);
+            s.selectLanguage = At(B.Obj("SelectLanguage", go), 600f, 0f);
             s.languages = new Image[Languages.Length];
             for (int i = 0; i < Languages.Length; i++)
             {
                 int index = i;
-                GameObject row = B.Obj("Language" + i, s.selectLanguage);
+                GameObject row = At(B.Obj("Language" + i, s.selectLanguage), 0f, 480f - 120f * i);
                 s.languages[i] = row.AddComponent<Image>();
                 row.AddComponent<Button>().onClick.AddListener(() => s.languageSelect(index));
                 B.Text(row, "Label", Languages[i]);
@@ -105,7 +106,7 @@ static partial class HomeScene
             m.darkBg = Hidden(ranking, "DarkBg");
             m.membersHolder = B.Obj("Members", m.holder);
             m.elementPrefab = B.Prefab<SeasonUserRankingElement>("SeasonUserRankingElement");
-            B.Button(m.holder, "CloseButton", m.ClosePopUp);
+            At(B.Button(m.holder, "CloseButton", m.ClosePopUp), 400f, 400f);
         });
         GameObject ranks = B.Obj("SeasonRank", popups);
         B.Add<SeasonRankManager>(ranks, m =>
@@ -117,24 +118,24 @@ static partial class HomeScene
             m.membersHolder = B.Obj("Ranges", m.holder);
             m.elementPrefab = B.Prefab<SeasonRankElement>("SeasonRankElement", e => B.Button(e.gameObject, "BoxButton", e.OpenBoxPopUp));
             m.rankImages = B.Blanks(6);   // indexed by rank level 0..5
-            B.Button(m.holder, "MyRewardButton", m.OpenMyBoxRewardPopUp);
-            B.Button(m.holder, "CloseButton", m.ClosePopUp);
-            B.Button(m.popUpBoxHolder, "CloseButton", m.ClosePopUpBox);
+            At(B.Button(m.holder, "MyRewardButton", m.OpenMyBoxRewardPopUp), 0f, -400f);
+            At(B.Button(m.holder, "CloseButton", m.ClosePopUp), 400f, 400f);
+            At(B.Button(m.popUpBoxHolder, "CloseButton", m.ClosePopUpBox), 400f, 400f);
         });
         GameObject end = B.Obj("SeasonEndReward", popups);
         B.Add<SeasonEndRewardManager>(end, m =>
         {
             m.bg = Hidden(end, "Bg");
             m.holder = Hidden(end, "Holder");
-            B.Button(m.holder, "OpenRewardButton", m.OpenReward);
-            B.Button(m.holder, "CloseButton", m.Close);
+            At(B.Button(m.holder, "OpenRewardButton", m.OpenReward), 0f, -300f);
+            At(B.Button(m.holder, "CloseButton", m.Close), 400f, 400f);
         });
         GameObject reward = B.Obj("RewardOverlay", popups);
         B.Add<RewardOverlayManager>(reward, m =>
         {
             m.bg = Hidden(reward, "Bg");
             m.holder = Hidden(reward, "Holder");
-            B.Button(m.holder, "CloseButton", m.Close);
+            At(B.Button(m.holder, "CloseButton", m.Close), 400f, 400f);
         });
         GameObject news = B.Obj("News", popups);
         B.Add<NewsManager>(news, m =>
@@ -143,7 +144,7 @@ static partial class HomeScene
             m.newsHolder = B.Obj("List", m.holder);
             m.elementPrefab = B.Prefab<NewsElement>("NewsElement", e => B.Button(e.gameObject, "LinkButton", e.OpenLink));
             m.newsImageTypes = B.Blanks(3);   // indexed by NewsType - 1
-            B.Button(m.holder, "CloseButton", m.Close);
+            At(B.Button(m.holder, "CloseButton", m.Close), 400f, 400f);
         });
         GameObject keepers = B.Obj("KeeperSelector", popups);
         B.Add<KeeperSelectorManager>(keepers, m =>
@@ -151,21 +152,22 @@ static partial class HomeScene
             m.panelHolder = Hidden(keepers, "Panel");
             m.gridHolder = B.Obj("Grid", m.panelHolder).transform;
             m.keeperPrefab = B.Prefab<KeeperGridItem>("KeeperGridItem");
-            B.Button(m.panelHolder, "CloseButton", m.Close);
+            At(B.Button(m.panelHolder, "CloseButton", m.Close), 400f, 400f);
         });
         GameObject rate = B.Obj("Rate", popups);
         B.Add<RateManager>(rate, m =>
         {
             m.darkBg = Hidden(rate, "DarkBg");
             m.askObject = Hidden(rate, "Ask");
-            B.Button(m.askObject, "YesButton", m.RatePossitive);
-            B.Button(m.askObject, "NoButton", m.RateNegative);
+            // Each answer's two buttons side by side.
+            At(B.Button(m.askObject, "YesButton", m.RatePossitive), -150f, -300f);
+            At(B.Button(m.askObject, "NoButton", m.RateNegative), 150f, -300f);
             m.possitiveObject = Hidden(rate, "Positive");
-            B.Button(m.possitiveObject, "RateButton", m.GoToStoreAndRate);
-            B.Button(m.possitiveObject, "LaterButton", m.RateLaterFromPossitive);
+            At(B.Button(m.possitiveObject, "RateButton", m.GoToStoreAndRate), -150f, -300f);
+            At(B.Button(m.possitiveObject, "LaterButton", m.RateLaterFromPossitive), 150f, -300f);
             m.negativeObject = Hidden(rate, "Negative");
-            B.Button(m.negativeObject, "SupportButton", m.RateNegativeToZendesk);
-            B.Button(m.negativeObject, "LaterButton", m.RateLaterFromNegative);
+            At(B.Button(m.negativeObject, "SupportButton", m.RateNegativeToZendesk), -150f, -300f);
+            At(B.Button(m.negativeObject, "LaterButton", m.RateLaterFromNegative), 150f, -300f);
         });
     }
 
@@ -194,11 +196,11 @@ static partial class HomeScene
             d.cardParent = d.mypanel.GetComponent<DivisionObjectScript>().cardParent;
             // openArrows shows child 0 (towards division 9) and child 1 (towards division 1).
             d.arrowsParent = B.Obj("Arrows", go);
-            B.Button(d.arrowsParent, "LeftArrow", section.MoveLeft);
-            B.Button(d.arrowsParent, "RightArrow", section.MoveRight);
-            B.Button(go, "DivisionInfoButton", d.openDivisionInfo);
+            At(B.Button(d.arrowsParent, "LeftArrow", section.MoveLeft), -400f, 0f);
+            At(B.Button(d.arrowsParent, "RightArrow", section.MoveRight), 400f, 0f);
+            At(B.Button(go, "DivisionInfoButton", d.openDivisionInfo), 0f, 400f);
             d.popUpPlayerInfoParent = Hidden(go, "PopUps");
-            B.Button(d.popUpPlayerInfoParent, "CloseButton", d.closePopUp);
+            At(B.Button(d.popUpPlayerInfoParent, "CloseButton", d.closePopUp), 0f, -400f);
             d.popUpDivisionInfo = Hidden(d.popUpPlayerInfoParent, "PopUpDivisionInfo");
             B.Add<PopupDivisionScript>(d.popUpDivisionInfo, p =>
             {

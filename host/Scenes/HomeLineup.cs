@@ -2,9 +2,9 @@
 // Use / Improve / Info panel, locked card), the sorting button, the "not enough cash" popup, the lineup
 // tutorial (its three sequences and the pointer hand), the card popup with its level progression rows and
 // level carousel, the skill info popup and the card level-up overlays with their clips' events.
-// The stand-in has no layout: the lineup sits apart from the other sections' content and each grid has its
-// own place, so a press lands on what the player aims at (the cards of one grid share the grid's place,
-// the last one on top); buttons within one popup stand further apart than their size.
+// The lineup sits apart from the other sections' content and each grid is a row of its own, its cards placed
+// in their order by a GridLayoutGroup, so a press lands on what the player aims at; buttons within one popup
+// stand further apart than their size.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -31,10 +31,10 @@ static partial class HomeScene
             m.cardLocked = LockedCardPrefab();
             m.numberOfCards = At(B.Text(content, "NumberOfCards"), -300f, 150f);
             m.energy = At(B.Text(content, "Energy"), -300f, -150f);
-            m.lineupGrid = At(B.Obj("LineupGrid", content), 0f, 0f);
-            m.lineupMagicGrid = At(B.Obj("LineupMagicGrid", content), 300f, 0f);
-            m.unlockedGrid = At(B.Obj("UnlockedGrid", content), 600f, 0f);
-            m.lockedGrid = At(B.Obj("LockedGrid", content), 900f, 0f);
+            m.lineupGrid = CardGrid(content, "LineupGrid", 0f);
+            m.lineupMagicGrid = CardGrid(content, "LineupMagicGrid", -600f);
+            m.unlockedGrid = CardGrid(content, "UnlockedGrid", -1200f);
+            m.lockedGrid = CardGrid(content, "LockedGrid", -1800f);
             m.playerInfoPopUp = popUp;
             m.popUpBlackBg = B.Obj("PopUpBlackBg", content, false);
             m.playerInfoNotOwned = At(ShopCardInfo(content, "PlayerInfoNotOwned"), 1600f, 0f);
@@ -53,6 +53,15 @@ static partial class HomeScene
             B.Add<ChangePlayerSequence>(B.Obj("ChangePlayer", t.sequencesHolder, false));
             t.headerCover = B.Obj("HeaderCover", t.gameObject, false);
         });
+    }
+
+    /// <summary>A row of cards from x = 0 on, far enough from the next row for a card's panel buttons.</summary>
+    static GameObject CardGrid(GameObject content, string name, float y)
+    {
+        GameObject grid = At(B.Obj(name, content), 1200f, y);
+        ((RectTransform)grid.transform).sizeDelta = new Vector2(2400f, 100f);
+        grid.AddComponent<GridLayoutGroup>().spacing = new Vector2(20f, 0f);
+        return grid;
     }
 
     /// <summary>

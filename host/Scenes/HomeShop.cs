@@ -104,6 +104,8 @@ static partial class HomeScene
         {
             o.offerObject = At(B.Obj("Offer", panel), 2400f, -300f);
             o.gridParent = At(B.Obj("Items", o.offerObject), 0f, 150f).transform;
+            ((RectTransform)o.gridParent).sizeDelta = new Vector2(600f, 100f);   // a row of the items and their plus signs
+            o.gridParent.gameObject.AddComponent<GridLayoutGroup>();
             o.buttonResources = At(B.Button(o.offerObject, "BuyOfferButton", o.BuyOfferResources), -150f, -150f);
             o.buttonIAP = At(B.Button(o.offerObject, "BuyOfferIAPButton", o.OpenRealMoneyPayment), 150f, -150f);
             o.smallItemPrefab = OfferItemPrefab("OfferItemSmall");

@@ -26,8 +26,10 @@ static class Prefabs
         {
             o.title = B.Text(go, "Title");
             o.message = B.Text(go, "Message");
+            // The buttons below the texts, side by side.
             o.btnAccept = B.Button(go, "AcceptButton", o.Close);
-            if (cancel) B.Button(go, "CancelButton", o.Cancel);
+            o.btnAccept.transform.localPosition = new Vector3(-150f, -300f, 0f);
+            if (cancel) B.Button(go, "CancelButton", o.Cancel).transform.localPosition = new Vector3(150f, -300f, 0f);
             set?.Invoke(o);
         });
         B.Keep(go, "UI/Prefabs/Overlays/" + name);

@@ -192,6 +192,29 @@ namespace UnityEngine.UI
         public float value { get; set; }
     }
 
+    /// <summary>
+    /// Places its active children in cells by their order, in rows from the upper left of its rectangle, as many
+    /// cells a row as its width holds (Unity's flexible constraint); each frame, as Unity rebuilds a layout.
+    /// </summary>
+    public class GridLayoutGroup : UIBehaviour
+    {
+        public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
+        public Vector2 spacing { get; set; }
+
+        void Update()
+        {
+            Vector2 size = ((RectTransform)transform).sizeDelta;
+            float stepX = cellSize.x + spacing.x, stepY = cellSize.y + spacing.y;
+            int columns = Math.Max(1, (int)((size.x + spacing.x) / stepX)), cell = 0;
+            foreach (Transform child in transform)
+            {
+                if (!child.gameObject.activeSelf) continue;
+                child.localPosition = new Vector3((cellSize.x - size.x) / 2f + stepX * (cell % columns), (size.y - cellSize.y) / 2f - stepY * (cell / columns), 0f);
+                cell++;
+            }
+        }
+    }
+
     public class ScrollRect : UIBehaviour
     {
         public Vector2 velocity { get; set; }
