@@ -28,8 +28,14 @@ static class B
     public static T Add<T>(GameObject go, Action<T> set = null, params string[] keepEmpty) where T : Component
     {
         T c = go.AddComponent<T>();
+        int placed = go.transform.childCount;
         set?.Invoke(c);
+        var buttons = new List<Transform>();
+        for (int i = placed; i < go.transform.childCount; i++)
+            if (go.transform.GetChild(i).GetComponent<Button>() != null) buttons.Add(go.transform.GetChild(i));
         Fill(c, keepEmpty);
+        // The buttons that set placed are drawn over the pictures and texts that Fill adds, so a press reaches them.
+        foreach (Transform b in buttons) b.SetAsLastSibling();
         return c;
     }
 
@@ -158,6 +164,17 @@ static class B
         Text(go, "Label", name);
         if (click != null) b.onClick.AddListener(click);
         return b;
+    }
+
+    /// <summary>
+    /// A layout group on the holder, as many cells of 100 a row as columns: the rows that the game instantiates
+    /// into it are placed apart, in their order.
+    /// </summary>
+    public static GameObject Grid(GameObject holder, int columns, float spacing = 20f)
+    {
+        ((RectTransform)holder.transform).sizeDelta = new Vector2(columns * (100f + spacing) - spacing, 100f);
+        holder.AddComponent<GridLayoutGroup>().spacing = new Vector2(spacing, spacing);
+        return holder;
     }
 
     /// <summary>A root Canvas object (the scripts look some of them up by name, e.g. "CanvasOverlay").</summary>

@@ -5,7 +5,8 @@
 //                                Type[i] is the i-th active one (rows of a list), here and in show
 //   type Type.field text         type text into that TMP_InputField / InputField of the active object
 //   type NAME text               type text into the TMP_InputField of the object of that name
-//   press NAME                   pointer down and up on the object of that name
+//   press NAME                   pointer down and up on the object of that name; NAME[i] is the i-th active
+//                                one of that name (rows of a list), here and in hold and drag
 //   hold NAME S                  pointer down on the object of that name, held S seconds, then up
 //   drag NAME NAME               pointer down on the first, moved over frames, released on the second
 //   show Type.member[.member]    print a value (static, or of the active object of that type)
@@ -163,12 +164,27 @@ public class Commands
         StandInEngine.Frame();
     }
 
-    /// <summary>The screen position of the named active object (screen x, y are world x, y in the stand-in).</summary>
+    /// <summary>
+    /// The screen position of the named active object (screen x, y are world x, y in the stand-in); NAME[i] is the
+    /// i-th active one of that name or path, in creation order.
+    /// </summary>
     static Vector3 Position(string name)
     {
-        GameObject go = GameObject.Find(name);
+        string path = name.Split('[')[0];
+        GameObject go = name.Contains('[')
+            ? Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => Named(g.transform, path)).ElementAtOrDefault(Index(name))
+            : GameObject.Find(name);
         if (go == null) throw new ArgumentException("no active object named " + name);
         return go.transform.position;
+    }
+
+    /// <summary>Whether the object's name and its parents' names end with the path "A/B".</summary>
+    static bool Named(Transform t, string path)
+    {
+        string[] parts = path.Split('/');
+        for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
+            if (t == null || t.name != parts[i]) return false;
+        return true;
     }
 
     // ------------------------------------------------------------------ scene

@@ -104,7 +104,7 @@ static partial class HomeScene
         {
             m.holder = Hidden(ranking, "Holder");
             m.darkBg = Hidden(ranking, "DarkBg");
-            m.membersHolder = B.Obj("Members", m.holder);
+            m.membersHolder = B.Grid(B.Obj("Members", m.holder), 1);
             m.elementPrefab = B.Prefab<SeasonUserRankingElement>("SeasonUserRankingElement");
             At(B.Button(m.holder, "CloseButton", m.ClosePopUp), 400f, 400f);
         });
@@ -115,7 +115,7 @@ static partial class HomeScene
             m.darkBg = Hidden(ranks, "DarkBg");
             m.darkBgBox = Hidden(ranks, "DarkBgBox");
             m.popUpBoxHolder = Hidden(ranks, "BoxPopUp");
-            m.membersHolder = B.Obj("Ranges", m.holder);
+            m.membersHolder = B.Grid(B.Obj("Ranges", m.holder), 1);
             m.elementPrefab = B.Prefab<SeasonRankElement>("SeasonRankElement", e => B.Button(e.gameObject, "BoxButton", e.OpenBoxPopUp));
             m.rankImages = B.Blanks(6);   // indexed by rank level 0..5
             At(B.Button(m.holder, "MyRewardButton", m.OpenMyBoxRewardPopUp), 0f, -400f);
@@ -141,7 +141,7 @@ static partial class HomeScene
         B.Add<NewsManager>(news, m =>
         {
             m.holder = Hidden(news, "Holder");
-            m.newsHolder = B.Obj("List", m.holder);
+            m.newsHolder = B.Grid(B.Obj("List", m.holder), 1);
             m.elementPrefab = B.Prefab<NewsElement>("NewsElement", e => B.Button(e.gameObject, "LinkButton", e.OpenLink));
             m.newsImageTypes = B.Blanks(3);   // indexed by NewsType - 1
             At(B.Button(m.holder, "CloseButton", m.Close), 400f, 400f);
@@ -150,7 +150,7 @@ static partial class HomeScene
         B.Add<KeeperSelectorManager>(keepers, m =>
         {
             m.panelHolder = Hidden(keepers, "Panel");
-            m.gridHolder = B.Obj("Grid", m.panelHolder).transform;
+            m.gridHolder = B.Grid(B.Obj("Grid", m.panelHolder), 4).transform;
             m.keeperPrefab = B.Prefab<KeeperGridItem>("KeeperGridItem");
             At(B.Button(m.panelHolder, "CloseButton", m.Close), 400f, 400f);
         });

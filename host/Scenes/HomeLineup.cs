@@ -58,10 +58,7 @@ static partial class HomeScene
     /// <summary>A row of cards from x = 0 on, far enough from the next row for a card's panel buttons.</summary>
     static GameObject CardGrid(GameObject content, string name, float y)
     {
-        GameObject grid = At(B.Obj(name, content), 1200f, y);
-        ((RectTransform)grid.transform).sizeDelta = new Vector2(2400f, 100f);
-        grid.AddComponent<GridLayoutGroup>().spacing = new Vector2(20f, 0f);
-        return grid;
+        return B.Grid(At(B.Obj(name, content), 1200f, y), 20);
     }
 
     /// <summary>
