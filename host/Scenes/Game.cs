@@ -9,7 +9,7 @@
 //                 (a card can be dragged by its name or by its slot's)
 //   mulligan      MulliganCard1..3 (400..880, 1100), MulliganMagic1..2 (520, 760, 900), ContinueButton
 //   buttons       EndTurnButton, OptionsButton, SurrenderButton, MuteButton, ChatButton, ChatOption0..10,
-//                 HomeButton (final screen), each at its own place
+//                 HomeButton, DivisionHomeButton (final screen, once the result shows), each at its own place
 // Everything else sits off the board (the HUD at x = -600), so it covers none of these.
 using UnityEngine;
 using UnityEngine.UI;
@@ -373,12 +373,32 @@ public static class GameScene
             f.rivalSurrendered = B.Obj("RivalSurrendered", go, false);
             f.cantLoseStarsText = B.Obj("CantLoseStars", go, false);
             f.divisionUpParent = B.Obj("DivisionUp", go);
-            GameObject buttons = B.Obj("EndButtons", f.endGameLayout);
-            buttons.AddComponent<Animator>();
-            EndAnimButtonController home = buttons.AddComponent<EndAnimButtonController>();
-            At(B.Button(buttons, "HomeButton", home.goHome), 1200f, 200f);
+            // The result clips show the way out: Home after a win, draw or loss, Home with the division-up after
+            // a promotion ("state" 4).
+            Animator result = f.endGameLayout.GetComponent<Animator>();
+            result.gameObject.AddComponent<ResultClip>();
+            GameObject home = EndButton(f.endGameLayout, "EndButtons", "HomeButton", c => c.goHome, 200f);
+            GameObject divisionUp = EndButton(f.endGameLayout, "DivisionEndButtons", "DivisionHomeButton", c => c.goHomeWithDivision, 350f);
+            for (int state = 1; state <= 3; state++) result.AddEvent("state=" + state, 1f, "Show", home);
+            result.AddEvent("state=4", 1f, "Show", divisionUp);
         });
     }
+
+    /// <summary>A hidden end-of-match button with its press animation, wired to the controller's method.</summary>
+    static GameObject EndButton(GameObject layout, string name, string button, System.Func<EndAnimButtonController, UnityEngine.Events.UnityAction> click, float y)
+    {
+        GameObject go = B.Obj(name, layout, false);
+        go.AddComponent<Animator>();
+        EndAnimButtonController controller = go.AddComponent<EndAnimButtonController>();
+        At(B.Button(go, button, click(controller)), 1200f, y);
+        return go;
+    }
+}
+
+/// <summary>Host only: what a result clip does to the objects it animates in (a clip event's Show).</summary>
+class ResultClip : MonoBehaviour
+{
+    void Show(GameObject shown) { shown.SetActive(true); }
 }
 
 /// <summary>

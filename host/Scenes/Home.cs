@@ -58,7 +58,9 @@ static partial class HomeScene
         {
             m.animationLvlUp = Animated<LevelUpAnimation>(popups, "LevelUpAnimation");
             m.slotsFullWindow = B.Obj("SlotsFullWindow", popups, false);
-            HubPanel(home.panel, m);   // HomeHub.cs
+            At(B.Button(m.slotsFullWindow, "PlayAnywayButton", () => m.CloseSlotsWindow(true)), -150f, -300f);
+            At(B.Button(m.slotsFullWindow, "CloseSlotsButton", () => m.CloseSlotsWindow(false)), 150f, -300f);
+            HubPanel(home.panel, m, sections);   // HomeHub.cs
         });
         B.Add<HomeSoundManager>(managers);
 

@@ -71,7 +71,8 @@ static partial class HomeScene
             p.whitePriceColor = Color.white;
         });
 
-        // The clips' events: a reward's "out" clip ends in RewardDidFinish, the "fadeout" clip in CloseAnimation.
+        // The clips' events: the opening clip opens the first reward, a reward's "out" clip ends in RewardDidFinish,
+        // the "fadeout" clip in CloseAnimation.
         B.Add<BoxOpenListener>(B.Obj("BoxOpenListener", popups), l => l.holder = Animated<BoxOpenAnimation>(popups, "BoxOpenAnimation", a =>
         {
             a.upgradeText = B.Text(a.gameObject, "UpgradeText").gameObject;
@@ -80,7 +81,11 @@ static partial class HomeScene
             a.magicAnim = Reward<CardMagicRewardAnimation>(a.gameObject, "MagicReward");
             a.cashAnim = Reward<CashRewardAnimation>(a.gameObject, "CashReward");
             a.coinsAnim = Reward<CoinsRewardAnimation>(a.gameObject, "CoinsReward");
+            a.GetComponent<Animator>().AddEvent(Animator.Entry, 1f, "OpenFirstReward");   // the opening clip
             a.GetComponent<Animator>().AddEvent("fadeout", 0.5f, "CloseAnimation");
+            // A tap on the reveal fades the shown reward out; its "out" clip goes on to the next one.
+            ((RectTransform)B.Button(a.gameObject, "BoxOpenTap", a.HideAllRewards).transform).sizeDelta = new Vector2(1000f, 1000f);
+            At(a.gameObject, 0, 2500);   // clear of the other popups' labels
         }));
     }
 

@@ -32,8 +32,11 @@ static partial class HomeScene
             h.facebookButton = At(B.Button(go, "FacebookConnectButton", h.FacebookConnect), 250f, 0f).gameObject;
             At(B.Button(go, "SettingsButton", h.showSettingsPopUp), 400f, 0f);
             h.settingsPopUp = At(Settings(go), 0f, 1500f);
-            h.KeeperPopUp = B.Obj("KeeperPopUp", go);
+            // The keeper button shows the keeper popup, whose button opens the keeper selector.
+            At(B.Button(go, "KeeperButton", h.ShowKeeperPopUp), -200f, 0f);
+            h.KeeperPopUp = At(B.Obj("KeeperPopUp", go), -200f, -200f);
             h.KeeperPopUp.AddComponent<Animator>();
+            B.Button(h.KeeperPopUp, "ChangeKeeperButton", () => Object.FindObjectOfType<KeeperSelectorManager>().OpenSelector());
         });
     }
 
@@ -76,9 +79,15 @@ static partial class HomeScene
         }
     }
 
-    /// <summary>The Home section's news button and HomeManager's offer wall and Play Games buttons, in a row above the boxes.</summary>
-    static void HubPanel(GameObject panel, HomeManager m)
+    /// <summary>
+    /// The Home section's news button and HomeManager's offer wall and Play Games buttons, in a row above the
+    /// boxes; below it the season and tutorial buttons; the Play button below the boxes.
+    /// </summary>
+    static void HubPanel(GameObject panel, HomeManager m, SectionManager sections)
     {
+        At(B.Button(panel, "PlayButton", m.PlayButton), 0f, -600f);
+        At(B.Button(panel, "SeasonButton", () => Object.FindObjectOfType<SeasonUserRankingManager>().GetDataAndOpen()), -100f, 350f);
+        At(B.Button(panel, "TutorialButton", sections.LoadTutorial), 100f, 350f);
         GameObject news = B.Obj("NewsButton", panel);
         B.Add<NewsButtonManager>(news, n =>
         {
@@ -106,6 +115,7 @@ static partial class HomeScene
             m.darkBg = Hidden(ranking, "DarkBg");
             m.membersHolder = B.Grid(B.Obj("Members", m.holder), 1);
             m.elementPrefab = B.Prefab<SeasonUserRankingElement>("SeasonUserRankingElement");
+            At(B.Button(m.holder, "RankRewardsButton", () => SeasonRankManager.instance.Open()), 0f, 400f);
             At(B.Button(m.holder, "CloseButton", m.ClosePopUp), 400f, 400f);
         });
         GameObject ranks = B.Obj("SeasonRank", popups);
@@ -150,8 +160,8 @@ static partial class HomeScene
         B.Add<KeeperSelectorManager>(keepers, m =>
         {
             m.panelHolder = Hidden(keepers, "Panel");
-            m.gridHolder = B.Grid(B.Obj("Grid", m.panelHolder), 4).transform;
-            m.keeperPrefab = B.Prefab<KeeperGridItem>("KeeperGridItem");
+            m.gridHolder = B.Grid(At(B.Obj("Grid", m.panelHolder), 0f, -200f), 4).transform;
+            m.keeperPrefab = B.Prefab<KeeperGridItem>("KeeperGridItem", k => B.Button(k.gameObject, "SelectKeeperButton", () => k.SetSelected(true)));
             At(B.Button(m.panelHolder, "CloseButton", m.Close), 400f, 400f);
         });
         GameObject rate = B.Obj("Rate", popups);
@@ -218,8 +228,11 @@ static partial class HomeScene
         {
             d.mainStadium = main;
             d.extraStadiumsParent = extra;
-            d.cardLineupPrefab = B.Prefab<LineupCard>("DivisionCard");
-            d.cardLineupLockedPrefab = B.Prefab<LineupCard>("DivisionCardLocked");
+            // setCardsPosition moves the cards' holder; the cards lie apart in it, four a row, each showing its info.
+            d.cardPositioningParent = B.Obj("CardPositioning", go);
+            d.cardParent = B.Grid(At(B.Obj("Cards", d.cardPositioningParent), 0f, -200f), 4);
+            d.cardLineupPrefab = B.Prefab<LineupCard>("DivisionCard", c => B.Button(c.gameObject, "CardInfoButton", c.ShowInfoDivision));
+            d.cardLineupLockedPrefab = B.Prefab<LineupCard>("DivisionCardLocked", c => B.Button(c.gameObject, "CardInfoButton", c.ShowInfoDivision));
         }, "stadiumObject");
         return go;
     }

@@ -18,6 +18,8 @@ static partial class HomeScene
         B.Add<ShopManager>(go, m =>
         {
             m.colors = new Color[4];
+            m.canBuyColor = Color.white;
+            m.notEnoughResourceColor = Color.red;
             // MoveToCash scrolls the ScrollRect that holds the content.
             GameObject scroll = At(B.Obj("ShopScroll", panel), 1000f, 0f);
             scroll.AddComponent<ScrollRect>();
@@ -31,6 +33,9 @@ static partial class HomeScene
 
             // The popups sit on a dark background, above the tiles; closing it closes them.
             m.popUpBG = At(B.Obj("PopUpBG", panel, false), 1400f, 500f);
+            ((RectTransform)m.popUpBG.transform).sizeDelta = new Vector2(800f, 800f);
+            m.popUpBG.AddComponent<Image>();
+            m.popUpBG.AddComponent<Button>().onClick.AddListener(m.closePopUp);
             m.popUpHolder = B.Obj("PopUp", m.popUpBG);
             m.buyCash = At(B.Button(m.popUpHolder, "BuyCashButton", m.BuyProduct), -150f, -200f).gameObject;
             m.buyCoins = At(B.Button(m.popUpHolder, "BuyCoinsButton", m.BuyProduct), 150f, -200f).gameObject;

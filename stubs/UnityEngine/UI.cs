@@ -25,7 +25,10 @@ namespace UnityEngine.Events
             foreach (UnityAction call in listeners.ToArray()) call();
         }
 
-        /// <summary>For Instantiate: listeners on objects of the cloned hierarchy move to their copies.</summary>
+        /// <summary>
+        /// For Instantiate: listeners on objects of the cloned hierarchy move to their copies, and so do the
+        /// objects that a listener's closure holds (a call with an argument, e.g. () => item.SetSelected(true)).
+        /// </summary>
         internal UnityEvent CloneRemapped(Dictionary<Object, Object> map)
         {
             var copy = (UnityEvent)Activator.CreateInstance(GetType(), true);
@@ -33,8 +36,19 @@ namespace UnityEngine.Events
             {
                 if (call.Target is Object target && map.TryGetValue(target, out Object mapped))
                     copy.listeners.Add((UnityAction)Delegate.CreateDelegate(typeof(UnityAction), mapped, call.Method));
+                else if (call.Target != null && !(call.Target is Object))
+                    copy.listeners.Add((UnityAction)Delegate.CreateDelegate(typeof(UnityAction), Remapped(call.Target, map), call.Method));
                 else copy.listeners.Add(call);
             }
+            return copy;
+        }
+
+        static object Remapped(object closure, Dictionary<Object, Object> map)
+        {
+            const System.Reflection.BindingFlags fields = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+            object copy = typeof(object).GetMethod("MemberwiseClone", fields).Invoke(closure, null);
+            foreach (System.Reflection.FieldInfo f in closure.GetType().GetFields(fields))
+                if (f.GetValue(copy) is Object o && map.TryGetValue(o, out Object mapped)) f.SetValue(copy, mapped);
             return copy;
         }
     }
