@@ -108,7 +108,15 @@ static partial class HomeScene
     static void HomePanel(GameObject panel)
     {
         Boxes(panel);   // HomeBoxes.cs
-        B.Add<FriendlyMatchHomePanel>(B.Obj("FriendlyMatchPanel", panel));
+        // The friendly match waiting panel, shown while the player's request waits; its button withdraws the request
+        // through the Club section's ChatManager (ChatManager.instance: that section is built after this one).
+        GameObject friendly = At(B.Obj("FriendlyMatchPanel", panel), 300f, 200f);
+        B.Add<FriendlyMatchHomePanel>(friendly, f =>
+        {
+            f.holder = B.Obj("Holder", friendly, false);
+            f.timerText = B.Text(f.holder, "Timer");
+            At(B.Button(f.holder, "CancelFriendlyMatchButton", () => ChatManager.instance.CancelFriendlyMatch()), 0f, -120f);
+        });
     }
 
     static System.Collections.Generic.List<Image> Images(GameObject parent, string name, int count)
@@ -136,6 +144,7 @@ static partial class HomeScene
             o.cardAmount = B.Child<Text>(o.holder, "CardAmount");
             o.donators = B.Child<Text>(o.holder, "Donators");
             o.card = ClubCard(o.holder);
+            At(B.Button(o.holder, "CloseReceivedCardsButton", o.Close), 300f, -300f);
         });
     }
 
