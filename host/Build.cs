@@ -211,3 +211,10 @@ static class B
         return Keep(go);
     }
 }
+
+/// <summary>Host only: what a clip does to the objects it animates in or out (a clip event's Show or Hide).</summary>
+class Clip : MonoBehaviour
+{
+    void Show(GameObject shown) { shown.SetActive(true); }
+    void Hide(GameObject hidden) { hidden.SetActive(false); }
+}

@@ -376,7 +376,7 @@ public static class GameScene
             // The result clips show the way out: Home after a win, draw or loss, Home with the division-up after
             // a promotion ("state" 4).
             Animator result = f.endGameLayout.GetComponent<Animator>();
-            result.gameObject.AddComponent<ResultClip>();
+            result.gameObject.AddComponent<Clip>();
             GameObject home = EndButton(f.endGameLayout, "EndButtons", "HomeButton", c => c.goHome, 200f);
             GameObject divisionUp = EndButton(f.endGameLayout, "DivisionEndButtons", "DivisionHomeButton", c => c.goHomeWithDivision, 350f);
             for (int state = 1; state <= 3; state++) result.AddEvent("state=" + state, 1f, "Show", home);
@@ -393,12 +393,6 @@ public static class GameScene
         At(B.Button(go, button, click(controller)), 1200f, y);
         return go;
     }
-}
-
-/// <summary>Host only: what a result clip does to the objects it animates in (a clip event's Show).</summary>
-class ResultClip : MonoBehaviour
-{
-    void Show(GameObject shown) { shown.SetActive(true); }
 }
 
 /// <summary>

@@ -14,6 +14,8 @@ static partial class HomeScene
     // The sections lie this far apart in their holder, so that no section's content lies under another's.
     const float SectionWidth = 10000f;
 
+    static readonly Vector3 PopUpsAt = new Vector3(0f, -10000f, 0f);
+
     public static void Build()
     {
         Music();   // HomeHub.cs
@@ -24,7 +26,7 @@ static partial class HomeScene
         camera.AddComponent<Camera>();
 
         HeaderMenu header = Header(canvas);
-        GameObject popups = At(B.Obj("PopUps", canvas), 0f, -10000f);   // apart from the sections' content
+        GameObject popups = At(B.Obj("PopUps", canvas), PopUpsAt.x, PopUpsAt.y);   // apart from the sections' content
         LineupPlayerPopUp lineupPopUp = LineupPopUp(popups);
         GameObject shopCardInfo = ShopCardInfo(popups, "PlayerInfoPopUp");
 
@@ -52,6 +54,7 @@ static partial class HomeScene
         B.Add<FooterSpinner>(B.Obj("FooterSpinner", footer));
 
         Popups(popups, header);
+        popups.transform.SetAsLastSibling();   // drawn over the sections and the footer
 
         GameObject managers = B.Obj("HomeManager");
         B.Add<HomeManager>(managers, m =>

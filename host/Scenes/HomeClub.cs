@@ -41,6 +41,7 @@ static partial class HomeScene
             m.eventButtonImage = m.eventButton.GetComponent<Image>();
             // Along the top: with a club, the club info button; without, the tabs of the search and create sections.
             m.infoButton = At(B.Button(go, "ClubInfoButton", m.OpenClubInfoButton), 300f, 750f).gameObject;
+            m.boxButton = At(B.Button(go, "ClubBoxButton", m.OpenClubBoxButton), -300f, 750f).gameObject;
             m.createTabParent = At(B.Obj("CreateTabs", go), 0f, 750f);
             At(B.Button(m.createTabParent, "SearchTabButton", m.OpenSearchSection), -150f, 0f);
             At(B.Button(m.createTabParent, "CreateTabButton", m.OpenCreateSection), 150f, 0f);
@@ -154,7 +155,14 @@ static partial class HomeScene
     /// <summary>The card of a request row or of the received-cards overlay (ReceivedCardsOverlay, in the popups).</summary>
     static LineupCard ClubCard(GameObject parent)
     {
-        return B.Child<LineupCard>(parent, "Card", c => { c.attack = Stat<TextMeshProUGUI>(c.gameObject, "Attack"); c.defense = Stat<TextMeshProUGUI>(c.gameObject, "Defense"); });
+        return B.Child<LineupCard>(parent, "Card", CardStats);
+    }
+
+    /// <summary>A LineupCard's attack and defense labels, each in its holder.</summary>
+    static void CardStats(LineupCard c)
+    {
+        c.attack = Stat<TextMeshProUGUI>(c.gameObject, "Attack");
+        c.defense = Stat<TextMeshProUGUI>(c.gameObject, "Defense");
     }
 
     /// <summary>A card of the ask-card popup: pressed, it shows its want button (above it), which asks the club for it.</summary>

@@ -16,6 +16,9 @@ static partial class HomeScene
     // settingsAfterMove, after this many seconds.
     const float DivisionSwipeClip = 0.5f;
 
+    // The keeper popup's clips (in and out) last this long.
+    const float KeeperPopUpClip = 0.3f;
+
     /// <summary>The music, awake before the Home section announces itself (MusicManager starts playing then).</summary>
     static void Music()
     {
@@ -32,11 +35,16 @@ static partial class HomeScene
             h.facebookButton = At(B.Button(go, "FacebookConnectButton", h.FacebookConnect), 250f, 0f).gameObject;
             At(B.Button(go, "SettingsButton", h.showSettingsPopUp), 400f, 0f);
             h.settingsPopUp = At(Settings(go), 0f, 1500f);
-            // The keeper button shows the keeper popup, whose button opens the keeper selector.
+            // The keeper button shows the keeper popup, whose button opens the keeper selector; the popup's clips
+            // show its content while the Animator's ShowPopUp is true and hide it when it turns false.
             At(B.Button(go, "KeeperButton", h.ShowKeeperPopUp), -200f, 0f);
             h.KeeperPopUp = At(B.Obj("KeeperPopUp", go), -200f, -200f);
-            h.KeeperPopUp.AddComponent<Animator>();
-            B.Button(h.KeeperPopUp, "ChangeKeeperButton", () => Object.FindObjectOfType<KeeperSelectorManager>().OpenSelector());
+            GameObject content = B.Obj("Content", h.KeeperPopUp, false);
+            B.Button(content, "ChangeKeeperButton", () => Object.FindObjectOfType<KeeperSelectorManager>().OpenSelector());
+            Animator clips = h.KeeperPopUp.AddComponent<Animator>();
+            h.KeeperPopUp.AddComponent<Clip>();
+            clips.AddEvent("ShowPopUp=true", KeeperPopUpClip, "Show", content);
+            clips.AddEvent("ShowPopUp=false", KeeperPopUpClip, "Hide", content);
         });
     }
 
@@ -125,7 +133,8 @@ static partial class HomeScene
             m.darkBg = Hidden(ranks, "DarkBg");
             m.darkBgBox = Hidden(ranks, "DarkBgBox");
             m.popUpBoxHolder = Hidden(ranks, "BoxPopUp");
-            m.membersHolder = B.Grid(B.Obj("Ranges", m.holder), 1);
+            // The ranks one under the other, left of the popup's own pictures and labels and of MyRewardButton.
+            m.membersHolder = B.Grid(At(B.Obj("Ranges", m.holder), -400f, 200f), 1);
             m.elementPrefab = B.Prefab<SeasonRankElement>("SeasonRankElement", e => B.Button(e.gameObject, "BoxButton", e.OpenBoxPopUp));
             m.rankImages = B.Blanks(6);   // indexed by rank level 0..5
             At(B.Button(m.holder, "MyRewardButton", m.OpenMyBoxRewardPopUp), 0f, -400f);
@@ -151,7 +160,7 @@ static partial class HomeScene
         B.Add<NewsManager>(news, m =>
         {
             m.holder = Hidden(news, "Holder");
-            m.newsHolder = B.Grid(B.Obj("List", m.holder), 1);
+            m.newsHolder = B.Grid(At(B.Obj("List", m.holder), -400f, 200f), 1);   // left of the popup's own labels
             m.elementPrefab = B.Prefab<NewsElement>("NewsElement", e => B.Button(e.gameObject, "LinkButton", e.OpenLink));
             m.newsImageTypes = B.Blanks(3);   // indexed by NewsType - 1
             At(B.Button(m.holder, "CloseButton", m.Close), 400f, 400f);
@@ -159,7 +168,10 @@ static partial class HomeScene
         GameObject keepers = B.Obj("KeeperSelector", popups);
         B.Add<KeeperSelectorManager>(keepers, m =>
         {
-            m.panelHolder = Hidden(keepers, "Panel");
+            // A popup over the screen (the popups are drawn last): its background covers the header and the section.
+            m.panelHolder = At(Hidden(keepers, "Panel"), 0f, -PopUpsAt.y);
+            ((RectTransform)m.panelHolder.transform).sizeDelta = new Vector2(2000f, 2000f);
+            m.panelHolder.AddComponent<Image>();
             m.gridHolder = B.Grid(At(B.Obj("Grid", m.panelHolder), 0f, -200f), 4).transform;
             m.keeperPrefab = B.Prefab<KeeperGridItem>("KeeperGridItem", k => B.Button(k.gameObject, "SelectKeeperButton", () => k.SetSelected(true)));
             At(B.Button(m.panelHolder, "CloseButton", m.Close), 400f, 400f);
@@ -231,9 +243,16 @@ static partial class HomeScene
             // setCardsPosition moves the cards' holder; the cards lie apart in it, four a row, each showing its info.
             d.cardPositioningParent = B.Obj("CardPositioning", go);
             d.cardParent = B.Grid(At(B.Obj("Cards", d.cardPositioningParent), 0f, -200f), 4);
-            d.cardLineupPrefab = B.Prefab<LineupCard>("DivisionCard", c => B.Button(c.gameObject, "CardInfoButton", c.ShowInfoDivision));
-            d.cardLineupLockedPrefab = B.Prefab<LineupCard>("DivisionCardLocked", c => B.Button(c.gameObject, "CardInfoButton", c.ShowInfoDivision));
+            d.cardLineupPrefab = B.Prefab<LineupCard>("DivisionCard", DivisionCard);
+            d.cardLineupLockedPrefab = B.Prefab<LineupCard>("DivisionCardLocked", DivisionCard);
         }, "stadiumObject");
         return go;
+    }
+
+    /// <summary>A division's card: its stats in holders (a skill card hides them), pressed it shows its info.</summary>
+    static void DivisionCard(LineupCard c)
+    {
+        CardStats(c);   // HomeClub.cs
+        B.Button(c.gameObject, "CardInfoButton", c.ShowInfoDivision);
     }
 }
