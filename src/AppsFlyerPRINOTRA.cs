@@ -22,7 +22,7 @@ public class AppsFlyerPRINOTRA : MonoBehaviour
 
     /// <summary>
     /// Sets currency code and customer ID before every event so each purchase is attributed to the
-    /// current user even if no other event ran first. Revenue is sent as float text in the current
+    /// current user even if no other event ran first. Revenue is sent as float text in the invariant
     /// culture.
     /// </summary>
     public static void Purchased(float precio, string currency)
@@ -31,7 +31,7 @@ public class AppsFlyerPRINOTRA : MonoBehaviour
         AppsFlyer.setCustomerUserID(User.id.ToString());
         Dictionary<string, string> appsflyerEventValues = new Dictionary<string, string>();
         appsflyerEventValues.Add(AFInAppEvents.CURRENCY, currency);
-        appsflyerEventValues.Add(AFInAppEvents.REVENUE, precio.ToString());
+        appsflyerEventValues.Add(AFInAppEvents.REVENUE, precio.ToString(System.Globalization.CultureInfo.InvariantCulture));
         AppsFlyer.trackRichEvent(AFInAppEvents.PURCHASE, appsflyerEventValues);
     }
 
