@@ -130,7 +130,10 @@ public class BoardManager : MonoBehaviour
 		{
 				if (selectedToken != null && tokenSkillToSelect) {
 						PlayerToken target = GetValidTargetForSkill ();
-						PlaySkill (target);
+						if (target != null)
+								PlaySkill (target);
+						else
+								skillToTarget = null;
 				}
 				selectedToken = null;
 				arrowManager.Stop ();
