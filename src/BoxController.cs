@@ -68,6 +68,7 @@ public class BoxController: MonoBehaviour {
         this.LoadBgSprite();
         this.UpdateTimer();
         this.LoadBoxSprite();
+        this.image.enabled = true;
 
         switch(data.status)
         {
@@ -211,7 +212,7 @@ public class BoxController: MonoBehaviour {
     }
 
     /// <summary>
-    /// Hides the box image; no other state re-enables it.
+    /// Hides the box image; UpdateInterfaceData re-enables it before other states apply.
     /// </summary>
     private void SetEmptyState()
     {
