@@ -48,8 +48,11 @@ public class BoxesManager : MonoBehaviour
 	private void OnVideoSeen()
 	{
 		// Each video seen adds one to the local counter, then is reported to BoxServices.
-		videoData.AddVideo(1);
-		videoController.SetData(videoData);
+		if (videoData != null)
+		{
+			videoData.AddVideo(1);
+			UpdateVideoBoxController();
+		}
 		BoxServices services = FindObjectOfType<BoxServices>();
 		services.VideoSeen();
 	}
@@ -168,7 +171,7 @@ public class BoxesManager : MonoBehaviour
 	{
 		foreach(var control in boxControllers)
 		{
-			if (control.data.id == bd.id)
+			if (control.data != null && control.data.id == bd.id)
 			{
 				if (bd.status == BoxStatus.WaitingTimeout)
 				{
