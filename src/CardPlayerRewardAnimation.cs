@@ -165,7 +165,7 @@ public class CardPlayerRewardAnimation : MonoBehaviour {
 				FindObjectOfType<BoxOpenAnimation> ().UpgradeAvailable ();
 				SetBarToUpgradable();
                 // Only fires when this reward is what filled the bar. The fallback after the loop
-                // never fires it.
+                // fires it too.
                 if (!alreadyFull)
                 {
                     HomeEventManager.BarCompleteEvent();
@@ -176,13 +176,17 @@ public class CardPlayerRewardAnimation : MonoBehaviour {
 
 		this.levelBar.fillAmount = finalFillAmount;
 		this.levelBarText.text = (this.rewardData.cd.repeatedCount - this.rewardData.GetAmount() + this.rewardData.GetAmount()) + " / " + neededText;
-		// Fallback for a loop that never ran (zero duration); it skips BarCompleteEvent.
+		// Fallback for a loop that did not reach the needed count (zero duration or truncation).
 		if (!upgraded && this.rewardData.cd.repeatedCount >= this.rewardData.cd.repeatedNeededNextLevel && this.rewardData.cd.repeatedNeededNextLevel > 0)
 		{
 
 			upgraded = true;
 			FindObjectOfType<BoxOpenAnimation> ().UpgradeAvailable ();
 			SetBarToUpgradable();
+			if (!alreadyFull)
+			{
+				HomeEventManager.BarCompleteEvent();
+			}
 		}
 	}
 
