@@ -231,11 +231,13 @@ public class Cell : MonoBehaviour {
 		}
 		else{
 			PlayerToken auxToken =null;
-			for(int i=0; i< numCards; i++){
+			int next = 0;
+			for(int i=0; i< cards.Length; i++){
 				auxToken=GetTokenByTablePosition(i);
 				if(auxToken!=null){
 					
-					auxToken.SetTablePosition(i);
+					auxToken.SetTablePosition(next);
+					next++;
 				}
 			}
 
