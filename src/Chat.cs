@@ -104,6 +104,8 @@ public class Chat : MonoBehaviour
 
 	void CreateAnimation(GameObject anim)	
 	{
+		if (go != null)
+			Destroy(go);
 		go = Instantiate(anim, replyAnim.transform.position, Quaternion.identity) as GameObject;
 		go.transform.SetParent(chatReply.transform);
 		go.transform.localScale = replyAnim.transform.localScale;
