@@ -92,7 +92,7 @@ public class ClanBoxPopUp : MonoBehaviour {
 		// such as totalGoals and nextCoins.
 		SetStatusView();
 
-		// Started only once. Each tick reads timerSeconds, so a later Init just needs to update
+		// Started once per activation. Each tick reads timerSeconds, so a later Init just needs to update
 		// that field.
 		if (timerUpdater == null) {
 			timerUpdater = UpdateTimerRoutine();
@@ -133,6 +133,11 @@ public class ClanBoxPopUp : MonoBehaviour {
 	public void ClosePopUp() {
 		ClearList();
 		gameObject.SetActive(false);
+	}
+
+	private void OnDisable() {
+		// Unity stops coroutines on disable, so let the next Init start the timer again.
+		timerUpdater = null;
 	}
 
 	public void OpenCurrentReward() {
