@@ -45,7 +45,12 @@ public class ClubConnectionManager : MonoBehaviour {
             PlayerPrefs.SetInt("CheckForJoinClub", 0);
             HomeEventManager.ClubJoinedEvent();
         }
-        instance.OnGetMessages(dataRawParam["messages"]);
+        else
+        {
+            clanData = null;
+        }
+        if(dataRawParam != null)
+            instance.OnGetMessages(dataRawParam["messages"]);
     }
 
     public static ClubConnectionManager GetInstance()
@@ -100,7 +105,7 @@ public class ClubConnectionManager : MonoBehaviour {
     }
 
     public static void CheckIfReceivedCards() {
-        if (dataRaw != null && !String.IsNullOrEmpty(dataRaw["received_cards"]))
+        if (dataRaw != null && !String.IsNullOrEmpty(dataRaw["received_cards"]["id"]))
         {
             ReceivedCardsOverlay overlay = GameObject.FindObjectOfType<ReceivedCardsOverlay>();
             if(overlay != null)
