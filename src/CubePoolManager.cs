@@ -91,7 +91,7 @@ public class CubePoolManager : MonoBehaviour
             }
             else
             {
-                Destroy(cubes[i].gameObject);
+                Destroy(cubes[i].transform.parent.gameObject);
                 cubes.RemoveAt(i);
                 // Steps back because RemoveAt shifts the next cube into this index.
                 i--;
