@@ -252,7 +252,7 @@ public class FacebookFacade : MonoBehaviour {
 			// yet gets linked to this Facebook id.
 			if(newAcc)
 				LoadingEventManager.FacebookLoginDidFinishEvent ();
-			else if(String.IsNullOrEmpty(User.idFB))
+			else if(String.IsNullOrEmpty(User.idFB) || User.idFB == "0")
 			{
 				Services s = FindObjectOfType<Services>();
 				s.VincularFB(userFBId, userFBName, userEmail);
