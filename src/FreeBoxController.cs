@@ -92,7 +92,7 @@ public class FreeBoxController : MonoBehaviour {
             if(countdownText != null){
                 countdownText.text = format;
             }
-        }else{
+        }else if(countdownText != null){
             countdownText.text = " ";
         }
     }
