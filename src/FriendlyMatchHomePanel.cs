@@ -113,6 +113,10 @@ public class FriendlyMatchHomePanel : MonoBehaviour
 
         ChatManager.instance.SetCancelMatchButtonActive(false);
 
+        if (routine != null)
+            StopCoroutine(routine);
+        routine = null;
+
         holder.SetActive(false);
     }
 }
