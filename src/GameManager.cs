@@ -206,7 +206,7 @@ public class GameManager : MonoBehaviour
 
     public bool IsFirstTurnOfHalf()
     {
-        if (turn == 1 || turn == 15) return true;
+        if (turnNumber == 0 || turnNumber == maxTurns * 2 + 1) return true;
         return false;
     }
 
@@ -493,6 +493,7 @@ public class GameManager : MonoBehaviour
                     }
                 } else
                 {
+                    gameEnded = true;
                     netManager.LeaveRoom();
                     netManager.ResetStatus();
                     userDisconnected = true;
