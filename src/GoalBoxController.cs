@@ -105,6 +105,8 @@ public class GoalBoxController : MonoBehaviour {
         if (openButton != null) {
             anim.enabled = true;
             openButton.gameObject.SetActive (true);
+            openButton.interactable = true;
+            openText.gameObject.SetActive (true);
             // The slider's parent holds the whole progress bar, which is hidden while the open
             // button is shown.
             slider.gameObject.transform.parent.gameObject.SetActive (false);
