@@ -86,6 +86,7 @@ public class HeaderMenu : MonoBehaviour {
 
     void OnUserInfoUpdated() {
        SetUserInfo();
+       SetSizeExp();
     }
 
 	void SetUserInfo(){
