@@ -178,7 +178,8 @@ public class LineupCard : MonoBehaviour {
         manaCost.text = cd.mana.ToString();
         if (level != null) { 
             level.GetComponent<I18N>().setKey("user_level", cd.lvl.ToString()); 
-            level.GetComponent<Outline>().effectColor = LineUpManager.instance.colors[(int)cd.rarity+3];
+            if (LineUpManager.instance != null && level.GetComponent<Outline>() != null)
+                level.GetComponent<Outline>().effectColor = LineUpManager.instance.colors[(int)cd.rarity+3];
         }
         if(repeated != null)
             repeated.text = cd.repeatedCount + " / " + cd.repeatedNeededNextLevel;
@@ -261,8 +262,10 @@ public class LineupCard : MonoBehaviour {
     /// </summary>
     public void ClickCardEvent() {
         cd.isNew = false;
-        newImage.SetActive(cd.isNew);
-        newOutline.SetActive(cd.isNew);
+        if (newImage != null) {
+            newImage.SetActive(cd.isNew);
+            newOutline.SetActive(cd.isNew);
+        }
         LineUpEventManager.ClickCardEvent(this.gameObject, this.transform.GetSiblingIndex());
     }
 
