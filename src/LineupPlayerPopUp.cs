@@ -418,6 +418,7 @@ public class LineupPlayerPopUp : MonoBehaviour {
             LineUpEventManager.ChangeCardEvent(LineUpManager.instance.CardPressed, LineUpManager.instance.CardPressed.transform.GetSiblingIndex());  
             LineUpManager.instance.CardPressed=null;
         }
+        SectionManager.canSwipeSection = true;
         LineUpManager.instance.popUpBlackBg.SetActive(false);
         this.gameObject.SetActive(false);
     }

@@ -111,11 +111,12 @@ public class LineupTests
             "show ProgressionCarousel.levelText.text", "show ProgressionCarousel.leftButton.activeSelf", "press CarouselRightButton", "wait 1",
             "show ProgressionCarousel.levelText.text", "press CarouselLeftButton", "wait 1", "show ProgressionCarousel.levelText.text",
             "press CarouselCloseButton", "show ProgressionCarousel.holder.activeSelf", "press PopUpCloseButton",
-            "show LineUpManager.playerInfoPopUp.gameObject.activeSelf");
+            "show LineUpManager.playerInfoPopUp.gameObject.activeSelf", "press LineupMagicGrid/LineupCard(Clone)", "press InfoButton",
+            "press PopUpUseButton", "drag HomeButton LineupButton", "show SectionManager.currentSection.name");
         server.Stop();
         InOrder(output, "titlePanel.text = Hard Tackle - Level 1", "newNumberText.text = +3", "levelText.text = LEVEL 1",
             "leftButton.activeSelf = False", "levelText.text = LEVEL 2", "levelText.text = LEVEL 1", "holder.activeSelf = False",
-            "gameObject.activeSelf = False");
+            "gameObject.activeSelf = False", "currentSection.name = Home");   // the popup's use button lets the sections swipe again
         Assert.DoesNotContain("\nException:", output);
     }
 
