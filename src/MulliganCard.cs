@@ -127,7 +127,7 @@ public class MulliganCard : MonoBehaviour
         if (keepMoving)
         {
             LerpTowardsPosition();
-            if(transform.position.AlmostEquals(finalPosition, 1f))
+            if(transform.localPosition.AlmostEquals(finalPosition, 1f))
             {
                 keepMoving = false;
             }
