@@ -121,7 +121,7 @@ public class MulliganMagicCard : MonoBehaviour
         if (keepMoving)
         {
             LerpTowardsPosition();
-            if (transform.position.AlmostEquals(finalPosition, 1f))
+            if (transform.localPosition.AlmostEquals(finalPosition, 1f))
             {
                 keepMoving = false;
             }
