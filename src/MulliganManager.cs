@@ -247,7 +247,7 @@ public class MulliganManager : MonoBehaviour
 
     private void CheckMulliganEnd()
     {
-        if (isRivalEnded && isUserEnded)
+        if (isRivalEnded && isUserEnded && !animationInProgress)
         {
             StartCoroutine(EndMulliganWithAnimRoutine());
         }
