@@ -46,6 +46,7 @@ public class OfferManager : MonoBehaviour {
     public GameObject bigItemPrefab;
     public GameObject plusItemPrefab;
     public Transform gridParent;
+    List<GameObject> plusItems = new List<GameObject>();
 
     /// <summary>
     /// A null offer only hides the panel and returns, leaving the timer and items untouched. A
@@ -106,6 +107,10 @@ public class OfferManager : MonoBehaviour {
         foreach (OfferItem child in ItemTemp){
             Destroy(child.gameObject);
         }
+        foreach (GameObject plus in plusItems){
+            if (plus != null) Destroy(plus);
+        }
+        plusItems.Clear();
     }
 
     public static bool IsOfferAvailable(){
@@ -147,6 +152,7 @@ public class OfferManager : MonoBehaviour {
                     if (i < items.Count - 1)
                     {
                         var plusItem = Instantiate(plusItemPrefab, gridParent);
+                        plusItems.Add(plusItem);
                         plusItem.transform.localScale = Vector3.one;
                         plusItem.transform.localPosition = Vector3.zero;
                     }
@@ -164,6 +170,8 @@ public class OfferManager : MonoBehaviour {
 		{
 			title.text = data["title"];
 			subtitle.text = data["subtitle"];
+			title.enabled = true;
+			subtitle.enabled = true;
 			titleSolo.enabled = false;
         }
         else
