@@ -93,8 +93,8 @@ public class Player : MonoBehaviour
 
     /// <summary>
     /// Refills current mana to the new max. manaDiff passes the amount restored plus one when max
-    /// grows; for example, max 3 and current 1 gives 3 to the bar. Only the growing branch checks
-    /// that the mana bar exists.
+    /// grows; for example, max 3 and current 1 gives 3 to the bar. Without a mana bar only the
+    /// values change.
     /// </summary>
     public void IncreaseMaxMana()
     {
@@ -117,10 +117,16 @@ public class Player : MonoBehaviour
         else
         {
 
-            manaBar.SumaMana(manaDiff, maxMana, currentMana);
+            if (manaBar != null)
+            {
+                manaBar.SumaMana(manaDiff, maxMana, currentMana);
+            }
             currentMana = maxMana;
         }
-        manaBar.UpdateManaText(currentMana, maxMana);
+        if (manaBar != null)
+        {
+            manaBar.UpdateManaText(currentMana, maxMana);
+        }
     }
 
     public bool HasEnoughMana(int mana)
