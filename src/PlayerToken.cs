@@ -87,6 +87,7 @@ public class PlayerToken : MonoBehaviour
     public int defenseOverTimeAmount = 0;
     public int attackOverTimeAmount = 0;
     private bool isSpawnMove = false;
+    private bool isDying = false;
 
     public GameObject doubleStrikeEffect;
     public GameObject silencedEffect;
@@ -598,6 +599,7 @@ public class PlayerToken : MonoBehaviour
         // Only attack and spawn moves raised the layers in MoveTo, so only they lower them.
         if (isAttackMovement || isSpawnMove)
         {
+            isSpawnMove = false;
             SetInterfaceLayersToNotImportant();
         }
         if (finalDrag)
@@ -821,6 +823,11 @@ public class PlayerToken : MonoBehaviour
 
     public void Die()
     {
+        if (isDying)
+        {
+            return;
+        }
+        isDying = true;
         StartCoroutine(DeathAnimRoutine());
     }
 
