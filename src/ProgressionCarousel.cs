@@ -486,6 +486,12 @@ public class ProgressionCarousel : MonoBehaviour {
 	}
 
 	public void Close(){
+		StopAllCoroutines();
+		moving = false;
+		if(leftleft != null)
+			Destroy(leftleft);
+		if(rightright != null)
+			Destroy(rightright);
 		ClearPrevious();
 		holder.SetActive(false);
 		HomeEventManager.RightSwipe -= OnRightSwipe;

@@ -272,6 +272,7 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { StandInEngine.StopRoutines(this, c => c == routine); }
         /// <summary>Stops only the coroutines that were started by that name.</summary>
         public void StopCoroutine(string methodName) { StandInEngine.StopRoutines(this, c => c.methodName == methodName); }
+        public void StopAllCoroutines() { StandInEngine.StopRoutines(this, c => true); }
     }
 
     public class ScriptableObject : Object { }
