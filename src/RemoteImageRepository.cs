@@ -121,11 +121,12 @@ public class RemoteImageRepository : MonoBehaviour {
 				yield return www;
 				
 				// Textures 8 px or smaller on either side are not cached and get no callback.
-				if(string.IsNullOrEmpty(www.error) && www.texture.width>8 && www.texture.height>8){
+				Texture2D tex = string.IsNullOrEmpty(www.error) ? www.texture : null;
+				if(tex != null && tex.width>8 && tex.height>8){
 				                    
                     
                     // The pivot is the bottom-left corner.
-                    sp=Sprite.Create(www.texture,new Rect(0.0f,0.0f,www.texture.width,www.texture.height),new Vector2(0,0));
+                    sp=Sprite.Create(tex,new Rect(0.0f,0.0f,tex.width,tex.height),new Vector2(0,0));
 
                     // Add throws on a key that is already cached. Catching it lets the flag below
                     // still be cleared.
