@@ -303,7 +303,7 @@ public class GameRecorder : MonoBehaviour
         }
         else
         {
-            instance.waitList.Add((Time.realtimeSinceStartup - timeStarted).ToString());
+            instance.waitList.Add((Time.realtimeSinceStartup - timeStarted).ToString(System.Globalization.CultureInfo.InvariantCulture));
             timeStarted = Time.realtimeSinceStartup;
         }
 

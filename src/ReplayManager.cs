@@ -89,7 +89,7 @@ public class ReplayManager : MonoBehaviour {
 	IEnumerator EventReproducer() {
 		for (int i = 0; i < eventList.Length; i ++) {
 			if (!isFastForward) {
-				yield return new WaitForSeconds(float.Parse(waitList[i]));
+				yield return new WaitForSeconds(float.Parse(waitList[i], System.Globalization.CultureInfo.InvariantCulture));
 			}
 			else {
 				yield return new WaitForSeconds(0.5f);
