@@ -168,7 +168,7 @@ public class Services : MonoBehaviour
         {
             // An entry whose callback is null, or whose target equals null (as a destroyed Unity
             // object does), is dropped without being called.
-            if (aCall.callback == null || aCall.callback.Target.Equals(null))
+            if (aCall.callback == null || (aCall.callback.Target != null && aCall.callback.Target.Equals(null)))
             {
                 this.observer[eventFired].Remove(aCall);
                 continue;
@@ -282,7 +282,7 @@ public class Services : MonoBehaviour
         // session loss from starting another refreshTicket loop.
         if (responseJSON == null || responseJSON["status"] == null || responseJSON["status"].AsInt == (int)StatusCode.Database || (hasTryToRestoreSession && responseJSON["status"].AsInt == (int)StatusCode.SessionLost))
         {
-            ShowError("Service unavailable. Please try again later. Status: " + responseJSON["status"]);
+            ShowError("Service unavailable. Please try again later. Status: " + (responseJSON != null ? responseJSON["status"] : null));
             CrashlyticsPRINOTRA crashlytics = FindObjectOfType<CrashlyticsPRINOTRA>();
             if (crashlytics != null)
             {
