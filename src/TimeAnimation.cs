@@ -32,16 +32,17 @@ public class TimeAnimation : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// progress is never reset, so a second trigger in the same enable skips the loop once it has
-	/// reached 10.
+	/// progress is reset at the start of each countdown, so a second trigger in the same enable
+	/// runs the loop again.
 	/// </summary>
 	private IEnumerator timeCountDown(){
 		yield return new WaitForSeconds(2);
 		countDown.enabled = true;
+		progress = 0;
 		while(progress < 10.0f){
-			// Lerp clamps its third argument to 1, so the bar is empty after one second of the
-			// turn while the loop keeps running until ten seconds.
-			countDown.fillAmount = Mathf.Lerp(1f,0f,progress);
+			// Lerp clamps its third argument to 1, so progress is scaled over the ten second
+			// countdown to drain the bar while the loop runs.
+			countDown.fillAmount = Mathf.Lerp(1f,0f,progress / 10.0f);
 			yield return new WaitForEndOfFrame();
 			// Real time is used so the bar ignores Time.timeScale, measured from the turn start
 			// recorded in GameManager.
