@@ -21,7 +21,7 @@ public class TutorialBotAI : BotAI {
 
 		for (int i = 0; i < 3; i++) {
 			foreach (CardData cd in allLinedUpCards){
-				if (cd.mana <= i + 1 && !cardsInHand.Contains (cd) && !IsPlayerOnField (cd.id)) {
+				if (cd != null && cd.mana <= i + 1 && !cardsInHand.Contains (cd) && !IsPlayerOnField (cd.id)) {
 					cardsInHand.Add (cd);
 					break;
 				}
