@@ -155,16 +155,24 @@ public class User
         EventManager.UserInfoUpdatedEvent();
     }
     /// <summary>
-    /// Takes one level step here, then CalculateLvl runs on the experience that remains, so
-    /// nextLevelExp must already be set before this is called.
+    /// Adds back the thresholds of the levels already held, then CalculateLvl counts the levels
+    /// from that total, so nextLevelExp must already be set before this is called.
     /// </summary>
     public static void AddExperience(int amount)
     {
         experience += amount;
         if (experience >= nextLevelExp)
         {
-            experience -= nextLevelExp;
-            userLevel++;
+            int levelsCounted = 1;
+            foreach (KeyValuePair<int, int> pointsXLevel in Config.levelPoints)
+            {
+                if (levelsCounted >= userLevel)
+                {
+                    break;
+                }
+                experience += pointsXLevel.Value;
+                levelsCounted++;
+            }
             CalculateLvl();
         }
         if (shouldLvlUp)
