@@ -19,8 +19,8 @@ public class lightScript : MonoBehaviour {
 
 		if (Impact) {
 			
-			// Divides by deltaTime, so at 60 fps each frame subtracts 60*49*0.0001 = 0.294.
-			gameObject.GetComponent<Light> ().intensity -= ((1/Time.deltaTime) * Sqr)*0.0001f;
+			// Scaled by deltaTime, so at 60 fps each frame subtracts 60*49*0.0001 = 0.294.
+			gameObject.GetComponent<Light> ().intensity -= ((60f * 60f * Time.deltaTime) * Sqr)*0.0001f;
 			if (gameObject.GetComponent<Light> ().intensity <= 0f) {
 				// Removes the whole object once the light reaches zero.
 				Destroy (gameObject);	
