@@ -19,8 +19,8 @@ public class lightScriptLong : MonoBehaviour {
 
 		if (Impact) {
 
-			// Divides by deltaTime, so at 60 fps each frame subtracts 60*25*0.00005 = 0.075.
-			gameObject.GetComponent<Light> ().intensity -= ((1/Time.deltaTime) * Sqr)*0.00005f;
+			// Scaled by deltaTime, so at 60 fps each frame subtracts 60*25*0.00005 = 0.075 (4.5 per second).
+			gameObject.GetComponent<Light> ().intensity -= ((60f * 60f * Time.deltaTime) * Sqr)*0.00005f;
 			if (gameObject.GetComponent<Light> ().intensity <= 0f) {
 				// Removes the whole object once the light reaches zero.
 				Destroy (gameObject);	
