@@ -6,6 +6,7 @@ using GoogleAnalyticsV4;
 using UnityEngine.Purchasing;
 using TMPro;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Sends shop purchases to the game server and applies each reply to the collection, lineup, header
@@ -275,22 +276,22 @@ public class ShopServices : Services
 		// analytics parsing fails.
 		try
 		{
-			AppsFlyerPRINOTRA.Purchased(float.Parse(response["InAPPPurchases"]["price"], System.Globalization.CultureInfo.InvariantCulture), response["InAPPPurchases"]["currency"]);
-			FacebookAnalyticsPRINOTRA.Purchased(float.Parse(response["InAPPPurchases"]["price"], System.Globalization.CultureInfo.InvariantCulture), response["InAPPPurchases"]["currency"]);
+			AppsFlyerPRINOTRA.Purchased(float.Parse(response["InAPPPurchases"]["price"], CultureInfo.InvariantCulture), response["InAPPPurchases"]["currency"]);
+			FacebookAnalyticsPRINOTRA.Purchased(float.Parse(response["InAPPPurchases"]["price"], CultureInfo.InvariantCulture), response["InAPPPurchases"]["currency"]);
 			AnalyticShopEventManager.CoinsBoughtEvent(User.userDivision, User.userLevel);
 
 			// A nested try keeps one failing Tellevik call from skipping the Google Analytics report
 			// after it.
 			try
 			{
-				Tellevik.TrackPurchase(float.Parse(response["InAPPPurchases"]["price"], System.Globalization.CultureInfo.InvariantCulture), response["InAPPPurchases"]["currency"], response["InAPPPurchases"]["order_id"], response["InAPPPurchases"]["bundle"], GetReceipt(), Tellevik.PURCHASETYPE.CURRENCY);
+				Tellevik.TrackPurchase(float.Parse(response["InAPPPurchases"]["price"], CultureInfo.InvariantCulture), response["InAPPPurchases"]["currency"], response["InAPPPurchases"]["order_id"], response["InAPPPurchases"]["bundle"], GetReceipt(), Tellevik.PURCHASETYPE.CURRENCY);
 			}
 			catch (Exception e)
 			{
 				Debug.Log("Error tellevik: " + e.ToString());
 			}
 
-			GoogleAnalyticsPRINOTRA.ProductBought(IAPManager.lastProductBought.purchasedProduct.transactionID, response["InAPPPurchases"]["bundle"], float.Parse(response["InAPPPurchases"]["price"], System.Globalization.CultureInfo.InvariantCulture), 1, response["InAPPPurchases"]["currency"]);
+			GoogleAnalyticsPRINOTRA.ProductBought(IAPManager.lastProductBought.purchasedProduct.transactionID, response["InAPPPurchases"]["bundle"], float.Parse(response["InAPPPurchases"]["price"], CultureInfo.InvariantCulture), 1, response["InAPPPurchases"]["currency"]);
 		}
 		catch (Exception e)
 		{
@@ -532,13 +533,13 @@ public class ShopServices : Services
 
 		try
 		{
-			AppsFlyerPRINOTRA.Purchased(float.Parse(response["InAPPPurchases"]["price"], System.Globalization.CultureInfo.InvariantCulture), response["InAPPPurchases"]["currency"]);
-			FacebookAnalyticsPRINOTRA.Purchased(float.Parse(response["InAPPPurchases"]["price"], System.Globalization.CultureInfo.InvariantCulture), response["InAPPPurchases"]["currency"]);
+			AppsFlyerPRINOTRA.Purchased(float.Parse(response["InAPPPurchases"]["price"], CultureInfo.InvariantCulture), response["InAPPPurchases"]["currency"]);
+			FacebookAnalyticsPRINOTRA.Purchased(float.Parse(response["InAPPPurchases"]["price"], CultureInfo.InvariantCulture), response["InAPPPurchases"]["currency"]);
 			AnalyticShopEventManager.CoinsBoughtEvent(User.userDivision, User.userLevel);
 
 			try
 			{
-				Tellevik.TrackPurchase(float.Parse(response["InAPPPurchases"]["price"], System.Globalization.CultureInfo.InvariantCulture), response["InAPPPurchases"]["currency"], response["InAPPPurchases"]["order_id"], response["InAPPPurchases"]["bundle"], GetReceipt(), Tellevik.PURCHASETYPE.CURRENCY);
+				Tellevik.TrackPurchase(float.Parse(response["InAPPPurchases"]["price"], CultureInfo.InvariantCulture), response["InAPPPurchases"]["currency"], response["InAPPPurchases"]["order_id"], response["InAPPPurchases"]["bundle"], GetReceipt(), Tellevik.PURCHASETYPE.CURRENCY);
 			}
 			catch (Exception e)
 			{
@@ -547,7 +548,7 @@ public class ShopServices : Services
 
 			// Reports the product's coin amount as the quantity, where the offer path always
 			// reports 1.
-			GoogleAnalyticsPRINOTRA.ProductBought(IAPManager.lastProductBought.purchasedProduct.transactionID, response["InAPPPurchases"]["bundle"], float.Parse(response["InAPPPurchases"]["price"], System.Globalization.CultureInfo.InvariantCulture), product.coinsAmount, response["InAPPPurchases"]["currency"]);
+			GoogleAnalyticsPRINOTRA.ProductBought(IAPManager.lastProductBought.purchasedProduct.transactionID, response["InAPPPurchases"]["bundle"], float.Parse(response["InAPPPurchases"]["price"], CultureInfo.InvariantCulture), product.coinsAmount, response["InAPPPurchases"]["currency"]);
 		}
 		catch (Exception e)
 		{
