@@ -243,7 +243,7 @@ public class ChatManager : MonoBehaviour
             return;
         }
 
-        int currentTimer = (int)(ClubConnectionManager.clanData.eventTimer - (Time.realtimeSinceStartup - ClubConnectionManager.clanData.donationTimerStartedAt));
+        int currentTimer = (int)(ClubConnectionManager.clanData.eventTimer - (Time.realtimeSinceStartup - ClubConnectionManager.clanData.eventTimerStartedAt));
         TimeSpan t = TimeSpan.FromSeconds(currentTimer);
         string answer = string.Empty;
         if (t.Days > 0)

@@ -12,6 +12,7 @@ public class ClanData
 	public string members;
 	public bool canJoin;
 	public float donationTimerStartedAt;
+	public float eventTimerStartedAt;
 
 	public string eventName;
 	public int eventTimer;
@@ -34,8 +35,9 @@ public class ClanData
 		Int32.TryParse(rawData["event"]["timer"].Value, out eventTimer);
 		eventName = rawData["event"]["nombre"].Value;
 		eventButtonImageURL = rawData["event"]["img_button"].Value;
-		// Records when the donation timer was received, so the time left can be worked out from
-		// elapsed real time.
+		// Records when the donation and event timers were received, so the time left can be worked
+		// out from elapsed real time.
 		donationTimerStartedAt = Time.realtimeSinceStartup;
+		eventTimerStartedAt = donationTimerStartedAt;
 	}
 }

@@ -119,7 +119,7 @@ public class ClanEventPopUp : MonoBehaviour {
 		// Remaining seconds are eventTimer minus the seconds elapsed on Time.realtimeSinceStartup
 		// since the stored start stamp. Example: with eventTimer 90000 and 600 s elapsed, 89400 s
 		// remain, which reads "1d 50min ".
-		int difference = (int)(ClubConnectionManager.clanData.eventTimer - (Time.realtimeSinceStartup - ClubConnectionManager.clanData.donationTimerStartedAt));
+		int difference = (int)(ClubConnectionManager.clanData.eventTimer - (Time.realtimeSinceStartup - ClubConnectionManager.clanData.eventTimerStartedAt));
 		TimeSpan spanTime = TimeSpan.FromSeconds(difference);
 
 		string timeString = string.Empty;

@@ -241,8 +241,8 @@ public class ClubServices : Services {
             ClubConnectionManager.clanData.donationTimer = donation_timer;
             ClubConnectionManager.clanData.donationTimerStartedAt = Time.realtimeSinceStartup;
 
-            // Runs after the timer fields are set, so the event timer and the request button read
-            // the new cooldown.
+            // Runs after the timer fields are set, so the request button reads the new cooldown;
+            // the event timer keeps its own start.
             ChatManager.instance.UpdateEventTimer();
             ChatManager.instance.SetCardRequestButtonState();
 

@@ -185,6 +185,10 @@ public class ClubTests
         GameServer server = HostRun.NewServer();
         Process alice = Player(server, "alice");
         Create(alice, true);
+        // The event's countdown runs on across a card request, which restarts only the request's own timer.
+        string timer = HostRun.Send(alice, "show ChatManager.eventTimer.text", "wait 120", "call ChatManager.openAskCardsPopup", "wait 1",
+            "call ChatCard[0].wantButtonEvent", "wait 1", "show ChatManager.eventTimer.text");
+        Assert.Matches("eventTimer.text = 6d 23h 59min \n(.*\n)*ChatManager.eventTimer.text = 6d 23h 57min \n", timer);
         string output = HostRun.Send(alice, "call ChatManager.OpenClubEventButton", "wait 1", "show ClanEventPopUp.titleText.text",
             "show ClanEventPopUpElement.userName.text", "call ClanEventPopUp.ClosePopUp", "call ChatManager.OpenClubBoxButton", "wait 1",
             "show ClanBoxPopUp.elementList.Count", "show ClanBoxPopUp.barGoals.text");
