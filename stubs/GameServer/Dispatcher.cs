@@ -415,11 +415,11 @@ namespace GameServerStandIn
             loot.Coins += coins;
         }
 
-        /// <summary>Some copies of one card of this rarity, among those unlocked at the division.</summary>
+        /// <summary>Some copies of one card of this rarity, among those unlocked at the division and not yet in the loot.</summary>
         void GiveCards(Player p, Loot loot, int rarity, int count, int division)
         {
             if (count <= 0) return;
-            List<CardDef> pool = data.Cards.Values.Where(c => c.Rarity == rarity && c.Unlock >= division).ToList();
+            List<CardDef> pool = data.Cards.Values.Where(c => c.Rarity == rarity && c.Unlock >= division && !loot.Cards.Any(l => l[1] == c.Id)).ToList();
             if (pool.Count == 0) pool = data.Cards.Values.Where(c => c.Rarity == rarity).ToList();
             CardDef card = pool[random.Next(pool.Count)];
             AddCopies(p, card.Id, count);
