@@ -543,8 +543,8 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            // Reached after the rival already left and the game ended as a win, which is stored
-            // already. The user's own drop then keeps the win and does not store it again.
+            // Reached after the rival already left and the game ended as a win. The user's own
+            // drop then still stores a win.
             if (gameEnded && rivalDisconnected && netManager != null && !receivedAfkSignal)
             {
                 Debug.Log("Rival Disconnected before you Disconnected so you won");
@@ -553,7 +553,18 @@ public class GameManager : MonoBehaviour
                 userDisconnected = true;
 
                 GameEventManager.ConnectionLostEvent();
+                GameEventManager.GameEndEvent();
                 AnalyticGameEventManager.GameWonDesconexionEvent();
+
+
+                if (netManager.isPrivate)
+                {
+                    PrivateMatchFinishScreen(GetGameResult());
+                }
+                else
+                {
+                    services.StoreMatchResult(GameResult.Win, userPlayer.score, remotePlayer.score, netManager.GetRivalID());
+                }
             }
             else
             {

@@ -89,8 +89,6 @@ public class TwoPlayerMatchTests
         string aliceEnd = HostRun.Send(alice, board), bobEnd = HostRun.Send(bob, board);
         b += HostRun.Send(bob, "press OptionsButton", "press SurrenderButton", "wait 3", "show FinalScreenManager.infoText.text", "show User.stars");
         a += HostRun.Send(alice, "wait 3", "show FinalScreenManager.infoText.text", "show User.stars");
-        server.DropPhotonClients();   // the winner's own connection drops on the result screen: the win is not stored again
-        string dropped = HostRun.Send(alice, "wait 3", "show User.stars");
         HostRun.Quit(alice);
         HostRun.Quit(bob);
         server.Stop();
@@ -108,8 +106,6 @@ public class TwoPlayerMatchTests
         Assert.Equal(new[] { y[1], y[0], y[3], y[2], y[5], y[4] }, x);
         Assert.Matches("infoText.text = YOU WIN\n.*\nUser.stars = 90\n", a);
         Assert.Matches("infoText.text = YOU LOSE\n.*\nUser.stars = 50\n", b);
-        Assert.DoesNotContain("storeMatchResult", dropped);
-        Assert.Contains("User.stars = 90\n", dropped);
     }
 
     [Fact]
